@@ -369,13 +369,13 @@ namespace IE_WPF_WinForms
             // Cell types not listed, such as blank, yield an empty string.
             switch (cell.CellType)
             {
-                case CellType.NUMERIC:
+                case CellType.Numeric:
                     strData = cell.NumericCellValue.ToString();
                     break;
-                case CellType.STRING:
+                case CellType.String:
                     strData = cell.StringCellValue;
                     break;
-                case CellType.FORMULA:
+                case CellType.Formula:
                     // A formula with a text result throws on NumericCellValue, so the string value
                     // is taken instead.
                     try
@@ -397,13 +397,13 @@ namespace IE_WPF_WinForms
             // Unlisted types, including blank cells, read as 0, as does text that fails to parse.
             switch (cell.CellType)
             {
-                case CellType.NUMERIC:
+                case CellType.Numeric:
                     strData = cell.NumericCellValue;
                     break;
-                case CellType.STRING:
+                case CellType.String:
                     strData =  StrToDouble(cell.StringCellValue);
                     break;
-                case CellType.FORMULA:
+                case CellType.Formula:
                     try
                     {
                         strData = cell.NumericCellValue;

@@ -11,7 +11,6 @@ using System.Threading;
 using System.Windows.Forms;
 using System.IO;
 using IE_WPF_WinForms;
-using IE_WPF_Classes;
 using NPOI.HSSF.UserModel;
 using NPOI.SS.UserModel;
 using System.Dynamic;
