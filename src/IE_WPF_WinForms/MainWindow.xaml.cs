@@ -375,6 +375,7 @@ namespace IE_WPF_WinForms
             // Every type starts visible, matching the type boxes the XAML ticks.
             m_hashSetShowGJType.Add(GlobalTools.m_strTypeCodeZhu);
             m_hashSetShowGJType.Add(GlobalTools.m_strTypeCodeLiang);
+            m_hashSetShowGJType.Add(GlobalTools.m_strTypeCodeLiangSpecial);
             m_hashSetShowGJType.Add(GlobalTools.m_strTypeCodeBan);
             m_hashSetShowGJType.Add(GlobalTools.m_strTypeCodeBanSpecial);
             m_hashSetShowGJType.Add(GlobalTools.m_strTypeCodeQiang);
@@ -1047,6 +1048,7 @@ namespace IE_WPF_WinForms
                     m_dicIDToTypeAndPath.Clear();
                     m_listCDMComChangeMode.Clear();
                     m_listStrError.Clear();
+                    m_cdmComHighLight = new CDMCompoment();
                                        
 
                     m_sFoldPath = openFileDlg.SelectedPath;                    
@@ -4126,6 +4128,10 @@ namespace IE_WPF_WinForms
             {
                 m_hashSetShowGJType.Add(GlobalTools.m_strTypeCodeLiang);
             }
+            if (!m_hashSetShowGJType.Contains(GlobalTools.m_strTypeCodeLiangSpecial))
+            {
+                m_hashSetShowGJType.Add(GlobalTools.m_strTypeCodeLiangSpecial);
+            }
             ShowGJTypeData();
         }
 
@@ -4136,6 +4142,10 @@ namespace IE_WPF_WinForms
             if (m_hashSetShowGJType.Contains(GlobalTools.m_strTypeCodeLiang))
             {
                 m_hashSetShowGJType.Remove(GlobalTools.m_strTypeCodeLiang);
+            }
+            if (m_hashSetShowGJType.Contains(GlobalTools.m_strTypeCodeLiangSpecial))
+            {
+                m_hashSetShowGJType.Remove(GlobalTools.m_strTypeCodeLiangSpecial);
             }
             ShowGJTypeData();
         }
@@ -4257,6 +4267,7 @@ namespace IE_WPF_WinForms
 
             m_hashSetShowGJType.Add(GlobalTools.m_strTypeCodeZhu);
             m_hashSetShowGJType.Add(GlobalTools.m_strTypeCodeLiang);
+            m_hashSetShowGJType.Add(GlobalTools.m_strTypeCodeLiangSpecial);
             m_hashSetShowGJType.Add(GlobalTools.m_strTypeCodeBan);
             m_hashSetShowGJType.Add(GlobalTools.m_strTypeCodeBanSpecial);
             m_hashSetShowGJType.Add(GlobalTools.m_strTypeCodeQiang);

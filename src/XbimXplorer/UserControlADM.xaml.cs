@@ -875,7 +875,7 @@ namespace XbimXplorer
                 {
                     dBanH = m_mapBanHeight[iChengdiFloor];
                 }
-                dMBL = ((Math.Abs(dBolckSectionLenth * (dBlockGaoDu - dBanH))) * 2 + dBolckSectionLenth * dBlockLength) / 1000 / 1000;
+                dMBL = ((Math.Abs(dBolckSectionLenth * (dBlockGaoDu - dBanH))) * 2 + Math.Abs(dBolckSectionLenth * dBlockLength)) / 1000 / 1000;
             }
             else
             {

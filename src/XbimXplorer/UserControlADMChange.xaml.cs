@@ -91,6 +91,20 @@ namespace XbimXplorer
         double m_dLoutiAllNew = 0d;
         double m_dZhuangAllNew = 0d;
 
+        double m_dZhuMBLOld = 0d;
+        double m_dLiangMBLOld = 0d;
+        double m_dBanMBLOld = 0d;
+        double m_dQiangMBLOld = 0d;
+        double m_dLoutiMBLOld = 0d;
+        double m_dZhuangMBLOld = 0d;
+
+        double m_dZhuMBLNew = 0d;
+        double m_dLiangMBLNew = 0d;
+        double m_dBanMBLNew = 0d;
+        double m_dQiangMBLNew = 0d;
+        double m_dLoutiMBLNew = 0d;
+        double m_dZhuangMBLNew = 0d;
+
         List<StruEachGCL> m_listStruEachGCL = new List<StruEachGCL>();
         List<StruEachGCL> m_listStruEachGCLChange = new List<StruEachGCL>();       //变更的数据
         private string m_sFloor = "";
@@ -341,6 +355,12 @@ namespace XbimXplorer
                 tbLiangAllCountChange.Text = (m_dLiangAllNew - m_dLiangAllOld).ToString("f3");
                 tbLoutiAllCountChange.Text = (m_dLoutiAllNew - m_dLoutiAllOld).ToString("f3");
                 tbZhuangAllCountChange.Text = (m_dZhuangAllNew - m_dZhuangAllOld).ToString("f3");
+                tbZhuMBLCountChange.Text = (m_dZhuMBLNew - m_dZhuMBLOld).ToString("f3");
+                tbBanMBLCountChange.Text = (m_dBanMBLNew - m_dBanMBLOld).ToString("f3");
+                tbQiangMBLAllCountChange.Text = (m_dQiangMBLNew - m_dQiangMBLOld).ToString("f3");
+                tbLiangMBLAllCountChange.Text = (m_dLiangMBLNew - m_dLiangMBLOld).ToString("f3");
+                tbLoutiMBLAllCountChange.Text = (m_dLoutiMBLNew - m_dLoutiMBLOld).ToString("f3");
+                tbZhuangMBLAllCountChange.Text = (m_dZhuangMBLNew - m_dZhuangMBLOld).ToString("f3");
 
                 ShowZhuTableCompare();
                 ShowLiangTableCompare();
@@ -534,6 +554,12 @@ namespace XbimXplorer
                 m_dQiangAllOld = dQiangAll;
                 m_dLoutiAllOld = dLoutiAll;
                 m_dZhuangAllOld = dZhuangAll;
+                m_dZhuMBLOld = dZhuDing1;
+                m_dLiangMBLOld = dLiangDing1;
+                m_dBanMBLOld = dBanDing1;
+                m_dQiangMBLOld = dQiangDing1;
+                m_dLoutiMBLOld = dLoutiDing1;
+                m_dZhuangMBLOld = dZhuangDing1;
                 // The outer dictionary is copied, but the inner SortedDictionary objects are
                 // shared. This holds up because the next Clear replaces the outer working
                 // dictionaries rather than emptying the inner ones.
@@ -552,6 +578,12 @@ namespace XbimXplorer
                         tbLiangAllCount.Text = dLiangAll.ToString("f3");
                         tbLoutiAllCount.Text = dLoutiAll.ToString("f3");
                         tbZhuangAllCount.Text = dZhuangAll.ToString("f3");
+                        tbZhuMBLCount.Text = dZhuDing1.ToString("f3");
+                        tbBanMBLCount.Text = dBanDing1.ToString("f3");
+                        tbQiangMBLAllCount.Text = dQiangDing1.ToString("f3");
+                        tbLiangMBLAllCount.Text = dLiangDing1.ToString("f3");
+                        tbLoutiMBLAllCount.Text = dLoutiDing1.ToString("f3");
+                        tbZhuangMBLAllCount.Text = dZhuangDing1.ToString("f3");
                 }));
             }
             else
@@ -562,6 +594,12 @@ namespace XbimXplorer
                 m_dQiangAllNew = dQiangAll;
                 m_dLoutiAllNew = dLoutiAll;
                 m_dZhuangAllNew = dZhuangAll;
+                m_dZhuMBLNew = dZhuDing1;
+                m_dLiangMBLNew = dLiangDing1;
+                m_dBanMBLNew = dBanDing1;
+                m_dQiangMBLNew = dQiangDing1;
+                m_dLoutiMBLNew = dLoutiDing1;
+                m_dZhuangMBLNew = dZhuangDing1;
                 m_dicTypeToGCLZhuNew = new Dictionary<string, SortedDictionary<int, double>>(m_dicTypeToGCLZhu);
                 m_dicTypeToGCLLiangNew = new Dictionary<string, SortedDictionary<int, double>>(m_dicTypeToGCLLiang);
                 m_dicTypeToGCLBanNew = new Dictionary<string, SortedDictionary<int, double>>(m_dicTypeToGCLBan);
@@ -576,6 +614,12 @@ namespace XbimXplorer
                         tbLiangAllCountNew.Text = dLiangAll.ToString("f3");
                         tbLoutiAllCountNew.Text = dLoutiAll.ToString("f3");
                         tbZhuangAllCountNew.Text = dZhuangAll.ToString("f3");
+                        tbZhuMBLCountNew.Text = dZhuDing1.ToString("f3");
+                        tbBanMBLCountNew.Text = dBanDing1.ToString("f3");
+                        tbQiangMBLAllCountNew.Text = dQiangDing1.ToString("f3");
+                        tbLiangMBLAllCountNew.Text = dLiangDing1.ToString("f3");
+                        tbLoutiMBLAllCountNew.Text = dLoutiDing1.ToString("f3");
+                        tbZhuangMBLAllCountNew.Text = dZhuangDing1.ToString("f3");
 
                     }));
             }
@@ -978,6 +1022,8 @@ namespace XbimXplorer
             double dLong = CellToDouble(sheet.GetRow(33).GetCell(7));
             double dWdith = CellToDouble(sheet.GetRow(34).GetCell(7));
             double dHeight = CellToDouble(sheet.GetRow(35).GetCell(7));
+            // Formwork is the four sides in m²: 500x500x3000 gives 6.
+            attData.dMBL = (dLong / 1000.0 + dWdith / 1000.0) * 2 * dHeight / 1000.0;
             // Dimensions are in mm; dividing each by 1000 gives m³. 500x500x3000 gives 0.75.
             return dLong / 1000.0 * dWdith / 1000.0 * dHeight / 1000.0;
         }
@@ -1060,7 +1106,7 @@ namespace XbimXplorer
                 // Beam formwork is two sides of depth (height minus the floor's slab thickness)
                 // plus the soffit, in mm² turned into m². Example: length 6000, height 600, width
                 // 300 on floor 2 (slab 130) gives (6000*470*2 + 6000*300)/1e6 = 7.44.
-                attData.dMBL = (Math.Abs(dLong * (dHeight - dBanHeight)) * 2 + dLong * dWidth) / 1000.0 / 1000.0;
+                attData.dMBL = (Math.Abs(dLong * (dHeight - dBanHeight)) * 2 + Math.Abs(dLong * dWidth)) / 1000.0 / 1000.0;
             }
             else
             {

@@ -865,9 +865,8 @@ namespace XbimXplorer
                 sType = "一";
             }
 
-            // Wall height is converted to m here, while the other row values stay in their sheet
-            // units.
-            double wall_height = CellToDouble(sheet.GetRow(33).GetCell(7)) / 1000;
+            // Wall height stays in mm, like the 119.6 × diameter it is added to.
+            double wall_height = CellToDouble(sheet.GetRow(33).GetCell(7));
             double sectionH = CellToDouble(sheet.GetRow(86).GetCell(7));
             double sectionH1 = CellToDouble(sheet.GetRow(87).GetCell(7));
             double sectionH2 = CellToDouble(sheet.GetRow(88).GetCell(7));
@@ -901,7 +900,7 @@ namespace XbimXplorer
             // per-diameter breakdown; the two copies must change together.
             double dRet = sectionH1 * sectionH1 * 0.00617 * ((119.6 * sectionH1 + wall_height) * sectionH / 1000) +
                          sectionH3 * sectionH3 * 0.00617 * ((119.6 * sectionH3 + wall_height) * sectionH2 / 1000) +
-                         sectionH3dH * sectionH3dH * 0.00617 * ((119.6 * sectionH3 + wall_height) * sectionH3d / 1000) +
+                         sectionH3dH * sectionH3dH * 0.00617 * ((119.6 * sectionH3dH + wall_height) * sectionH3d / 1000) +
                          reinfVN1 * reinfVN1 * 0.00617 * ((reinfVN1Rebarsn + reinfVN1Rebarsm) * (reinfVN2Rebar1 + reinfVN2Rebar2 + reinfVN2Rebar3 + reinfVN2Rebar4 + reinfVN2Rebar5 + reinfVN2Rebar6 + reinfVN2Rebar7) / 1000) +
                          reinfVN2 * reinfVN2 * 0.00617 * (reinfVN2Rebarsn * (reinfVN2Rebarsm + reinfVN3Rebar1 + reinfVN3Rebar2 + reinfVN3Rebar3 + reinfVN3Rebar4) / 1000);
 
@@ -930,7 +929,7 @@ namespace XbimXplorer
             AddLevelAndDiaData(reinfVN1RebarGLevel, iDia0, dJineng0);
 
             iDia0 = (int)sectionH3dH;
-            dJineng0 = sectionH3dH * sectionH3dH * 0.00617 * ((119.6 * sectionH3 + wall_height) * sectionH3d / 1000);
+            dJineng0 = sectionH3dH * sectionH3dH * 0.00617 * ((119.6 * sectionH3dH + wall_height) * sectionH3d / 1000);
             AddLevelAndDiaData(reinfVN1RebarGLevel, iDia0, dJineng0);
 
             iDia0 = (int)reinfVN1;
