@@ -72,26 +72,31 @@ class OCCTProxy
         m_setSelected.Clear();
     }
 
-    public bool SetShown(int iID, bool bShown)
+    private ProxyShape FindShape(int iID)
     {
         ProxyShape shape;
-        if (!m_dicIDToShape.TryGetValue(iID, out shape))
+        m_dicIDToShape.TryGetValue(iID, out shape);
+        return shape;
+    }
+
+    public bool SetShown(int iID, bool bShown)
+    {
+        ProxyShape shape = FindShape(iID);
+        if (shape != null)
         {
-            return false;
+            shape.m_bShown = bShown;
         }
-        shape.m_bShown = bShown;
-        return true;
+        return shape != null;
     }
 
     public bool SetHighLight(int iID, bool bHighLight)
     {
-        ProxyShape shape;
-        if (!m_dicIDToShape.TryGetValue(iID, out shape))
+        ProxyShape shape = FindShape(iID);
+        if (shape != null)
         {
-            return false;
+            shape.m_bHighLight = bHighLight;
         }
-        shape.m_bHighLight = bHighLight;
-        return true;
+        return shape != null;
     }
 
     /// <summary>
@@ -99,13 +104,12 @@ class OCCTProxy
     /// </summary>
     public bool SetChangeMode(int iID, bool bChangeMode)
     {
-        ProxyShape shape;
-        if (!m_dicIDToShape.TryGetValue(iID, out shape))
+        ProxyShape shape = FindShape(iID);
+        if (shape != null)
         {
-            return false;
+            shape.m_bChangeMode = bChangeMode;
         }
-        shape.m_bChangeMode = bChangeMode;
-        return true;
+        return shape != null;
     }
 
     public void SetBackgroundColor(int iRed, int iGreen, int iBlue)
