@@ -170,8 +170,12 @@ class OCCTProxy
 
     public void EraseTargets()
     {
-        List<ProxyShape> listTarget = Targets();
-        foreach (int iID in m_dicIDToShape.Where(kv => listTarget.Contains(kv.Value)).Select(kv => kv.Key).ToList())
+        if (m_setSelected.Count == 0)
+        {
+            RemoveAll();
+            return;
+        }
+        foreach (int iID in m_setSelected)
         {
             m_dicIDToShape.Remove(iID);
         }
