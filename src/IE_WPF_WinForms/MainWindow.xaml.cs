@@ -742,14 +742,17 @@ namespace IE_WPF_WinForms
 
         private void DocumentToolBar_MouseEnter(object sender, MouseEventArgs e)
         {
+            StatusBarText = "显示工具栏：作用于当前视图中选中的构件，未选中时作用于全部构件";
         }
 
         private void ViewToolBar_MouseEnter(object sender, MouseEventArgs e)
         {
+            StatusBarText = "视图工具栏：作用于当前视图";
         }
 
         private void ToolBar_MouseLeave(object sender, MouseEventArgs e)
         {
+            StatusBarText = string.Empty;
         }
 
 

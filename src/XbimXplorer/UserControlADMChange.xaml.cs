@@ -315,7 +315,17 @@ namespace XbimXplorer
 
         private void BtClickDetailData(object sender, RoutedEventArgs e)
         {
-
+            if (m_listStruEachGCLChange.Count == 0)
+            {
+                System.Windows.Forms.MessageBox.Show("没有变更的构件！", "提示");
+                return;
+            }
+            string sDetail = "";
+            foreach (StruEachGCL eachGCL in m_listStruEachGCLChange)
+            {
+                sDetail = sDetail + eachGCL.sHcdmclassNumber + "  楼层:" + eachGCL.sFloor + "  工程量:" + eachGCL.dGCL.ToString("f3") + "  模板量:" + eachGCL.dMBL.ToString("f3") + "\n";
+            }
+            System.Windows.Forms.MessageBox.Show(sDetail, "详细数据");
         }
         private void CountChangeData()
         {
