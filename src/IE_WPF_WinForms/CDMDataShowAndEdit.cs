@@ -281,15 +281,14 @@ namespace IE_WPF_WinForms
                     break;
                 case CellType.Formula:
                     // A formula with a text result throws on NumericCellValue. The text is then
-                    // parsed instead, and a message box is shown for each such cell.
+                    // parsed instead; an error result gives 0.
                     try
                     {
                         dTempNum = cell.NumericCellValue;
                     }
-                    catch (Exception err)
+                    catch (Exception)
                     {
-                        dTempNum = StrToDouble(cell.StringCellValue);
-                        MessageBox.Show("dr[i] = cell.StringCellValue;" + err.Message, "提示");
+                        dTempNum = cell.CachedFormulaResultType == CellType.String ? StrToDouble(cell.StringCellValue) : 0;
                     }
                     break;
                 case CellType.Blank:
@@ -410,10 +409,9 @@ namespace IE_WPF_WinForms
                     {
                         sValue = cell.NumericCellValue.ToString();
                     }
-                    catch (Exception err)
+                    catch (Exception)
                     {
-                        sValue = cell.StringCellValue;
-                        MessageBox.Show("dr[i] = cell.StringCellValue;" + err.Message, "提示");
+                        sValue = cell.CachedFormulaResultType == CellType.String ? cell.StringCellValue : "";
                     }
                     break;
                 case CellType.Blank:
@@ -665,6 +663,12 @@ namespace IE_WPF_WinForms
             double d_KJL_H = CellToDouble(sheet.GetRow(33).GetCell(7));
             double d_KJL_B = CellToDouble(sheet.GetRow(32).GetCell(7));
 
+            // Without a middle spacing no stirrup count can be formed, so the stirrups are left out
+            // like a group with no bars.
+            if (d_KJL_KSFLJMQ < 0.999)
+            {
+                return cDMDatas;
+            }
             CDMDataLiangGJ cDMDataKJL_GJ = new CDMDataLiangGJ();
             double d_KJL_GJ_DIM = d_KJL_Dim;
             typeCode = "箍筋";
@@ -689,8 +693,6 @@ namespace IE_WPF_WinForms
                 }
                 else
                 {
-                    // A zero middle spacing (d_KJL_KSFLJMQ) makes these quotients infinite or NaN
-                    // before the cast below.
                     iNum = (dH2-dH1 - 2.0 * dB) / d_KJL_KSFLJMQ + 1;
                 }
             }
@@ -702,7 +704,7 @@ namespace IE_WPF_WinForms
                 }
                 else
                 {
-                    iNum = (dH2-dH1 - 2.0 * dB-500) / d_KJL_KSFLJMQ + 1;
+                    iNum = (dH2-dH1 - 2.0 * dB) / d_KJL_KSFLJMQ + 1;
                 }
             }
 
@@ -757,19 +759,18 @@ namespace IE_WPF_WinForms
             // that end becomes (d49H or d50H − d17H) plus a 15 × diameter bend.
             double d_LWC = 40;
             double d_LWC_Dim = d_LWC * dDim;
-            // Each test uses strict < and >, so a value exactly equal to 40 × diameter matches no
-            // branch and the length stays 0.
-            if (d_LWC_Dim < d49H && d_LWC_Dim < d50H)
+            // An end exactly 40 × diameter long still takes the straight anchorage.
+            if (d_LWC_Dim <= d49H && d_LWC_Dim <= d50H)
             {
                 // Both ends straight. For example, d = 20, span (d30H − d26H) = 6000 and d49H =
                 // d50H = 1000 give 800 + 6000 + 800 = 7600 mm, which is 7.6 m.
                 d_Len = d_LWC * dDim + (d30H - d26H) + d_LWC * dDim;
             }
-            else if (d_LWC_Dim > d49H && d_LWC_Dim < d50H)
+            else if (d_LWC_Dim > d49H && d_LWC_Dim <= d50H)
             {
                 d_Len = d49H - d17H + 15.0 * dDim + (d30H - d26H) + 40.0 * dDim;
             }
-            else if (d_LWC_Dim < d49H && d_LWC_Dim > d50H)
+            else if (d_LWC_Dim <= d49H && d_LWC_Dim > d50H)
             {
                 d_Len = 40.0 * dDim + (d30H - d26H) + (d50H - d17H) + 15.0 * dDim;
             }

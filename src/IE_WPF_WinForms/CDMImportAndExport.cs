@@ -38,14 +38,15 @@ namespace IE_WPF_WinForms
                     int cols = sheet.GetRow(0).LastCellNum;
                     int rows = sheet.LastRowNum;
 
-                    // Reads cell B2 only. Nothing is kept or returned, and the result is always
-                    // true even after an error.
+                    // Reads cell B2 only. Nothing is kept; the result tells whether the read
+                    // succeeded.
                     ICell cell11 = sheet.GetRow(1).GetCell(1);
                 }
             }
             catch (Exception ex)
             {
                 MessageBox.Show("访问出错:" + ex.Message, "提示");
+                return false;
             }
             return true;
         }
@@ -95,8 +96,8 @@ namespace IE_WPF_WinForms
             catch (Exception ex)
             {
                 MessageBox.Show("访问出错:" + ex.Message, "提示");
+                return false;
             }
-            // Always returns true. Errors are only shown in a message box.
             return true;
         }
 
@@ -168,10 +169,9 @@ namespace IE_WPF_WinForms
                                         {
                                             dr[i] = cell.NumericCellValue;
                                         }
-                                        catch (Exception err)
+                                        catch (Exception)
                                         {
-                                            dr[i] = cell.StringCellValue;
-                                            MessageBox.Show("dr[i] = cell.StringCellValue;" + err.Message, "提示");
+                                            dr[i] = cell.CachedFormulaResultType == CellType.String ? cell.StringCellValue : "";
                                         }
 
 
@@ -189,10 +189,9 @@ namespace IE_WPF_WinForms
             }
             catch (Exception ex)
             {
-                // Returns whatever rows were read before the error, so a partial table is
-                // possible.
+                // Returns null rather than the rows read before the error.
                 MessageBox.Show("访问出错" + ex.Message + filePath, "提示");
-
+                return null;
             }
 
             return dtTable;

@@ -54,7 +54,7 @@ namespace IE_WPF_WinForms
             set
             {
                 isHlrOffPushed = value;
-                RaisePropertyChanged("isHlrOffPushed");
+                RaisePropertyChanged("IsHlrOffPushed");
             }
         }
 
@@ -975,7 +975,8 @@ namespace IE_WPF_WinForms
                 return;
             }
             PropertyNodeItem itemPro = this.treeViewCDM.SelectedItem as PropertyNodeItem;
-            if (itemPro == null)
+            // With every view closed there is nothing to highlight the component in.
+            if (itemPro == null || ActiveViewer == null)
             {
                 return;
             }
@@ -1354,17 +1355,15 @@ namespace IE_WPF_WinForms
                                     dr[i] = cell.ErrorCellValue;
                                     break;
                                 // A formula whose cached value is text makes NumericCellValue
-                                // throw. The text is used instead, and a message box appears for
-                                // every such cell.
+                                // throw. The text is used instead; an error result gives "".
                                 case NPOI.SS.UserModel.CellType.Formula:
                                     try
                                     {
                                         dr[i] = cell.NumericCellValue;
                                     }
-                                    catch (Exception exc)
+                                    catch (Exception)
                                     {
-                                        dr[i] = cell.StringCellValue;
-                                        System.Windows.Forms.MessageBox.Show("dr[i] = cell.StringCellValue;" + exc.Message, "提示");
+                                        dr[i] = cell.CachedFormulaResultType == NPOI.SS.UserModel.CellType.String ? cell.StringCellValue : "";
                                     }
                                     break;
                                 default:
@@ -1393,7 +1392,7 @@ namespace IE_WPF_WinForms
                 ActiveViewer.AxoView();
                 ActiveViewer.RemoveAllData();
             });
-            m_listGjType.Clear();
+            lock (m_listGjType) m_listGjType.Clear();
 
             // Files are dealt round-robin into at most 10 buckets, one task per bucket. With fewer
             // than 10 files, iCount / 10 + 1 is 1, so a small folder is read by a single task. An
@@ -1521,9 +1520,9 @@ namespace IE_WPF_WinForms
 
         private void DrawGraphThread(Dictionary<string, string> dicNameToPath)
         {
-            // An exception from any file leaves this loop, so the rest of this bucket is not read
-            // while the other buckets carry on. A missing row or cell throws in CellToDouble or
-            // CellToString and ends up here. The message box is shown from the worker thread.
+            // A file that throws, such as one missing a row or cell read by CellToDouble or
+            // CellToString, is recorded in m_listStrError and the rest of the bucket is still
+            // read. The message box is shown from the worker thread.
             try
             {
                 int iClear = 0;
@@ -1531,7 +1530,14 @@ namespace IE_WPF_WinForms
                 {
                     string sName = kv.Key;
                     string sPath = kv.Value;
-                    DrawEachGraph(sName, sPath);
+                    try
+                    {
+                        DrawEachGraph(sName, sPath);
+                    }
+                    catch (Exception exc)
+                    {
+                        lock (m_listStrError) m_listStrError.Add("发生错误！" + exc.Message + sPath);
+                    }
 
                     iClear++;
                     if (iClear > 300)
@@ -1557,7 +1563,7 @@ namespace IE_WPF_WinForms
             if (arrSplit.Count() < 4)
             {
                 string sError = "发生错误,文件名称错误，编号格式不正确，不能解析！" + sPath;
-                m_listStrError.Add(sError);
+                lock (m_listStrError) m_listStrError.Add(sError);
                 return false;
             }
             string sFirstType = arrSplit[0];
@@ -1639,7 +1645,7 @@ namespace IE_WPF_WinForms
                 if (GetGjTypeFromName(sName, ref gjType))
                 {
                     gjType.ComID = cdmCom.m_iComID;
-                    m_listGjType.Add(gjType);
+                    lock (m_listGjType) m_listGjType.Add(gjType);
                 }
                 if (!m_dicIDToCom.ContainsKey(cdmCom.m_iComID))
                 {
@@ -1857,7 +1863,7 @@ namespace IE_WPF_WinForms
             if (arrString.Count() < 2)
             {
                 string sError = "梁解析发生错误！" + sPath;
-                m_listStrError.Add(sError);
+                lock (m_listStrError) m_listStrError.Add(sError);
                 return false;
             }
             double dSmallX = CellToDouble(sheet.GetRow(25).GetCell(7)); // H26
@@ -1983,7 +1989,7 @@ namespace IE_WPF_WinForms
             if (arrString.Count() < 2)
             {
                 string sError = "梁解析发生错误！" + sPath;
-                m_listStrError.Add(sError);
+                lock (m_listStrError) m_listStrError.Add(sError);
                 return false;
             }
             double dSmallX = CellToDouble(sheet.GetRow(25).GetCell(7)); // H26
@@ -2555,7 +2561,7 @@ namespace IE_WPF_WinForms
             if (arrSplit.Count() < 4)
             {
                 string sError = "发生错误,文件名称错误，编号格式不正确，不能解析！" + sName;
-                m_listStrError.Add(sError);
+                lock (m_listStrError) m_listStrError.Add(sError);
                 return false;
             }
             gjType.TypeCode = arrSplit[0];
@@ -2656,7 +2662,7 @@ namespace IE_WPF_WinForms
             if (arrSplit.Count() != 2)
             {
                 string sError = "墙类型不正确" + sPath;
-                m_listStrError.Add(sError);
+                lock (m_listStrError) m_listStrError.Add(sError);
                 return false;
             }
             int iType1 = StrToInt(arrSplit[0]);
@@ -3370,10 +3376,9 @@ namespace IE_WPF_WinForms
                     {
                         dTemp = cell.NumericCellValue;
                     }
-                    catch (Exception exc)
+                    catch (Exception)
                     {
-                        dTemp = StrToDouble(cell.StringCellValue);
-                        System.Windows.Forms.MessageBox.Show("dr[i] = cell.StringCellValue;" + exc.Message, "提示");
+                        dTemp = cell.CachedFormulaResultType == NPOI.SS.UserModel.CellType.String ? StrToDouble(cell.StringCellValue) : 0;
                     }
                     break;
                 default:
@@ -3402,10 +3407,9 @@ namespace IE_WPF_WinForms
                     {
                         sTemp = cell.NumericCellValue.ToString();
                     }
-                    catch (Exception exc)
+                    catch (Exception)
                     {
-                        sTemp = cell.StringCellValue;
-                        System.Windows.Forms.MessageBox.Show("dr[i] = cell.StringCellValue;" + exc.Message, "提示");
+                        sTemp = cell.CachedFormulaResultType == NPOI.SS.UserModel.CellType.String ? cell.StringCellValue : "";
                     }
                     break;
                 default:
@@ -3469,7 +3473,10 @@ namespace IE_WPF_WinForms
                 // listStrPath receives every file, including the ones skipped below.
                 listStrPath.Add(fFile.FullName);
                 string sName = fFile.Name;
-                sName = sName.Replace(fFile.Extension, "");
+                if (fFile.Extension != "")
+                {
+                    sName = sName.Replace(fFile.Extension, "");
+                }
                 // Office writes lock files whose names start with "~$" next to open documents;
                 // such names are skipped.
                 if (sName.Contains("~$")) { continue; }
@@ -3696,6 +3703,11 @@ namespace IE_WPF_WinForms
         /// </summary>
         private void CDMSchSim_Click(object sender, RoutedEventArgs e)
         {
+            // With every view closed there is nothing to replay the schedule in.
+            if (ActiveViewer == null)
+            {
+                return;
+            }
             try
             {
                 this.Dispatcher.Invoke(() =>
@@ -3759,7 +3771,7 @@ namespace IE_WPF_WinForms
                     System.Threading.Thread.Sleep(10);
                 }
 
-                iDis += iDis;
+                iDis = kv.Key;
                 this.Dispatcher.Invoke(() =>
                 {
 
@@ -3848,7 +3860,11 @@ namespace IE_WPF_WinForms
                     {
                         Directory.Delete(m_sFoldPathOrign, true);
                     }
-                    CopyFolder(m_sFoldPath, m_sFoldPathOrign);
+                    // Without a complete backup the edit is not written.
+                    if (CopyFolder(m_sFoldPath, m_sFoldPathOrign) == 0)
+                    {
+                        return;
+                    }
                     m_bImportCDMOrign = false;
                 }
 
@@ -3909,9 +3925,9 @@ namespace IE_WPF_WinForms
                     {
                         DrawLouti(sName, sPath, ref cdmCom);
                     }
-                    else if (sFirstType == GlobalTools.m_strTypeCodeZhuang)
+                    else if (sFirstType == GlobalTools.m_strTypeCodeLiangSpecial)
                     {
-                        DrawZhuang(sName, sPath, ref cdmCom);
+                        DrawLiangSpecial(sName, sPath, ref cdmCom);
                     }
 
 
@@ -3928,6 +3944,7 @@ namespace IE_WPF_WinForms
             }
             catch (Exception exc)
             {
+                m_bUpdateMode = false;
                 MessageBox.Show(exc.Message);
             }
         }
@@ -3956,7 +3973,10 @@ namespace IE_WPF_WinForms
                 {
                     string name = Path.GetFileName(folder);
                     string dest = Path.Combine(destFolder, name);
-                    CopyFolder(folder, dest);
+                    if (CopyFolder(folder, dest) == 0)
+                    {
+                        return 0;
+                    }
                 }
                 return 1;
             }
@@ -4038,13 +4058,15 @@ namespace IE_WPF_WinForms
         int m_iTransparency;
         /// <summary>
         /// The value is stored so the single-component view can reuse it each time it is refilled.
-        /// The slider gives 0–100. An active viewer must exist, since this also runs right after an
-        /// import.
+        /// The slider gives 0–100. With every view closed only the value is kept.
         /// </summary>
         public void SetAllDataTransparency(int iValue)
         {
             m_iTransparency = iValue;
-            ActiveViewer.SetAllDataTransparency(m_iTransparency);
+            if (ActiveViewer != null)
+            {
+                ActiveViewer.SetAllDataTransparency(m_iTransparency);
+            }
             SetComTransparency(m_iTransparency);
         }
 
@@ -4306,14 +4328,21 @@ namespace IE_WPF_WinForms
         /// A component is visible only when its type code is in m_hashSetShowGJType and its floor
         /// box is ticked. Floors outside B3–25 have no box, so their components are hidden by any
         /// filter change. The method is called on the UI thread, so each Invoke runs directly, and
-        /// the viewer is redrawn once at the end.
+        /// the viewer is redrawn once at the end. It walks a copy of m_listGjType, which an import
+        /// may be filling meanwhile.
         /// </summary>
         private void ShowGJTypeData()
         {
+            if (ActiveViewer == null)
+            {
+                return;
+            }
             int iGJType = m_hashSetShowGJType.Count;
             HashSet<int> setFloor = new HashSet<int>();
             GetFloorAndType(ref setFloor);
-            foreach (GjType itemGj in m_listGjType)
+            List<GjType> listGjType;
+            lock (m_listGjType) listGjType = new List<GjType>(m_listGjType);
+            foreach (GjType itemGj in listGjType)
             {
                 if (m_hashSetShowGJType.Contains(itemGj.TypeCode) && ((setFloor.Contains(itemGj.iFloor))))
                 {

@@ -39,6 +39,7 @@ namespace IE_WPF_WinForms
         /// </summary>
         double m_dRange = 0.3;
         List<StructResult> m_listStruResult = new List<StructResult>();
+        Thread m_threadCheck;
         public UserControlCDMCheck()
         {
             InitializeComponent();
@@ -109,9 +110,13 @@ namespace IE_WPF_WinForms
             try
             {
                 // Runs the scan off the UI thread so the progress bar can repaint; every control
-                // access inside must go through the Dispatcher.
-                Thread t = new Thread(CheckThread);
-                t.Start();
+                // access inside must go through the Dispatcher. A click during a scan is ignored.
+                if (m_threadCheck != null && m_threadCheck.IsAlive)
+                {
+                    return;
+                }
+                m_threadCheck = new Thread(CheckThread);
+                m_threadCheck.Start();
             }
             catch (Exception err)
             {
@@ -223,13 +228,22 @@ namespace IE_WPF_WinForms
         }
         /// <summary>
         /// Always returns true; the outcome is recorded only by adding a row to m_listStruResult.
-        /// iIndex numbers failing rows only, so it runs 1, 2, 3 with no gaps.
+        /// iIndex numbers failing rows only, so it runs 1, 2, 3 with no gaps. A file that cannot
+        /// be read gets the parse-error row.
         /// </summary>
         bool CountEachCheck(string sName, string sPath)
         {
             bool bIsValid = false;
             string sTipsValue = "";
-            bool bCount = CountLiang(sPath, ref bIsValid, ref sTipsValue);
+            bool bCount = false;
+            try
+            {
+                bCount = CountLiang(sPath, ref bIsValid, ref sTipsValue);
+            }
+            catch (Exception)
+            {
+                // bCount stays false, so the file is listed as a parse error.
+            }
 
             StructResult structResult = new StructResult();
             structResult.iIndex = m_listStruResult.Count + 1;
@@ -284,7 +298,7 @@ namespace IE_WPF_WinForms
 
 
             // Row and cell indexes are zero-based, so row 14 cell 7 is H15 in Excel. A missing row
-            // or cell throws here, and nothing in CountEachCheck catches it.
+            // or cell throws here, and CountEachCheck reports the file as a parse error.
             string sLevel = CellToString(sheetOne.GetRow(14).GetCell(7));
             double dLimiting = m_dRange;
             // The grade written in the sheet overrides the one picked in the combo box; the combo
@@ -377,15 +391,14 @@ namespace IE_WPF_WinForms
                     break;
                 case CellType.Formula:
                     // A formula with a text result throws on NumericCellValue, so the string value
-                    // is taken instead.
+                    // is taken instead; an error result gives "".
                     try
                     {
                         strData = cell.NumericCellValue.ToString();
                     }
-                    catch (Exception err)
+                    catch (Exception)
                     {
-                        strData = cell.StringCellValue;
-                        System.Windows.Forms.MessageBox.Show("dr[i] = cell.StringCellValue;" + err.Message, "提示");
+                        strData = cell.CachedFormulaResultType == CellType.String ? cell.StringCellValue : "";
                     }
                     break;
             }
@@ -408,10 +421,9 @@ namespace IE_WPF_WinForms
                     {
                         strData = cell.NumericCellValue;
                     }
-                    catch (Exception err)
+                    catch (Exception)
                     {
-                        strData = StrToDouble(cell.StringCellValue);
-                        System.Windows.Forms.MessageBox.Show("dr[i] = cell.StringCellValue;" + err.Message, "提示");
+                        strData = cell.CachedFormulaResultType == CellType.String ? StrToDouble(cell.StringCellValue) : 0;
                     }
                     break;
             }
@@ -443,6 +455,11 @@ namespace IE_WPF_WinForms
             foreach (FileInfo item in dy.GetFiles())
             {
                 listStrPath.Add(item.FullName);
+                // Only workbooks are checked.
+                if (item.Extension.ToLower() != ".xls" && item.Extension.ToLower() != ".xlsx")
+                {
+                    continue;
+                }
                 string s = item.Name;
                 // Replace strips every occurrence of the extension text, not only the trailing
                 // one.

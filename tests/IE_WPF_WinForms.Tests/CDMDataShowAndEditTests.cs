@@ -84,6 +84,34 @@ namespace IE_WPF_WinForms.Tests
             }
         }
 
+        [Fact]
+        public void AFormulaInColumnHShowsItsTextResultAndAnErrorResultShowsEmpty()
+        {
+            string sPath = MakeSheet("A21201-3-Z1-a.xlsx");
+            IWorkbook workbook;
+            using (FileStream stream = File.OpenRead(sPath))
+            {
+                workbook = new XSSFWorkbook(stream);
+            }
+            IFormulaEvaluator evaluator = workbook.GetCreationHelper().CreateFormulaEvaluator();
+            ICell cellText = workbook.GetSheetAt(0).GetRow(2).GetCell(7);
+            cellText.SetCellFormula("\"C\"&30");
+            evaluator.EvaluateFormulaCell(cellText);
+            ICell cellError = workbook.GetSheetAt(0).GetRow(3).GetCell(7);
+            cellError.SetCellFormula("1/0");
+            evaluator.EvaluateFormulaCell(cellError);
+            using (FileStream stream = File.Create(sPath))
+            {
+                workbook.Write(stream);
+            }
+
+            List<CDMData> listData = Read(GlobalTools.m_strTypeCodeZhu, sPath);
+
+            Assert.Equal("C30", listData[0].TypeValue);
+            Assert.Equal("", listData[1].TypeValue);
+            Assert.Equal("H4", listData[2].TypeValue);
+        }
+
         [Theory]
         [InlineData("A21201-3-Z1-a.xlsx")]
         [InlineData("A21201-3-Z1-a.xls")]
