@@ -32,6 +32,7 @@ namespace XbimXplorer
 
         //3D打印文件全名与路径对应
         Dictionary<string, string> m_dicNameToPath = new Dictionary<string, string>();
+        System.Threading.Thread m_threadCount;
         //根据类型构件编号找到路径、构件类型以及构件工程量
         List<StruEachGCL> m_listStruEachGCL = new List<StruEachGCL>();
         private string m_sFloor = "";
@@ -106,6 +107,11 @@ namespace XbimXplorer
 
         private void BtClickCDMPath(object sender, RoutedEventArgs e)
         {
+            // A count still running keeps its folder; the click is ignored.
+            if (m_threadCount != null && m_threadCount.IsAlive)
+            {
+                return;
+            }
             try
             {
                 VistaFolderBrowserDialog okd = new VistaFolderBrowserDialog();
@@ -117,8 +123,8 @@ namespace XbimXplorer
 
                     // The counting runs off the UI thread so the window stays responsive. The
                     // try/catch here only covers starting the thread, not errors raised inside it.
-                    System.Threading.Thread thread = new System.Threading.Thread(CountGCLThread);
-                    thread.Start();
+                    m_threadCount = new System.Threading.Thread(CountGCLThread);
+                    m_threadCount.Start();
                 }
             }
             catch (Exception ex)
@@ -205,7 +211,10 @@ namespace XbimXplorer
                 string fileName = fi.Name;
                 // Replace removes every occurrence of the extension text, not only the trailing
                 // one. For "a.xls.xls" the key would be "a".
-                fileName = fileName.Replace(fi.Extension, "");
+                if (fi.Extension != "")
+                {
+                    fileName = fileName.Replace(fi.Extension, "");
+                }
                 if (!fileName.Contains("~$"))
                 {
                     // Names have to be unique across the whole tree. On a duplicate, the file met
@@ -659,7 +668,16 @@ namespace XbimXplorer
 
             string sType = "";
             double dMBL = 0.0;
-            seg.dGCL = CountGJGCL(seg.sHcdmclass, sPath, ref sType, ref dMBL);//输入类型名称  //计算工程量
+            // A sheet that cannot be read is reported and skipped like a badly named file.
+            try
+            {
+                seg.dGCL = CountGJGCL(seg.sHcdmclass, sPath, ref sType, ref dMBL);//输入类型名称  //计算工程量
+            }
+            catch (Exception ex)
+            {
+                System.Windows.Forms.MessageBox.Show("发生错误！" + sPath + " " + ex.Message, "错误");
+                return false;
+            }
             seg.dMBL = dMBL;
             seg.sType = sType;
             seg.sFullPath = sPath;
@@ -991,10 +1009,9 @@ namespace XbimXplorer
                     {
                         data = cell.NumericCellValue.ToString();
                     }
-                    catch (Exception ex)
+                    catch (Exception)
                     {
-                        data = cell.StringCellValue;
-                        System.Windows.Forms.MessageBox.Show("dr[i] = cell.StringCellValue;" + ex.Message, "提示");
+                        data = cell.CachedFormulaResultType == CellType.String ? cell.StringCellValue : "";
                     }
                     break;
                 default:
@@ -1023,10 +1040,9 @@ namespace XbimXplorer
                     {
                         data = cell.NumericCellValue;
                     }
-                    catch (Exception ex)
+                    catch (Exception)
                     {
-                        data = StrToDouble(cell.StringCellValue);
-                        System.Windows.Forms.MessageBox.Show("dr[i] = cell.StringCellValue;" + ex.Message, "提示");
+                        data = cell.CachedFormulaResultType == CellType.String ? StrToDouble(cell.StringCellValue) : 0;
                     }
                     break;
                 default:

@@ -210,12 +210,18 @@ namespace XbimXplorer
             }
         }
 
+        Thread m_threadCompare;
         void BtClickCDMCompare(object sender, RoutedEventArgs e)
         {
             try
             {
-                Thread t = new Thread(new ThreadStart(CDMCompareThread));
-                t.Start();               
+                // A comparison still running is left to finish; the click is ignored.
+                if (m_threadCompare != null && m_threadCompare.IsAlive)
+                {
+                    return;
+                }
+                m_threadCompare = new Thread(new ThreadStart(CDMCompareThread));
+                m_threadCompare.Start();               
             }
             catch (Exception ex)
             {
@@ -244,6 +250,12 @@ namespace XbimXplorer
             {
                 foldPath = CDMPath.Content.ToString();
             }));
+            // Both folders must have been chosen before the comparison can run.
+            if (foldPath == "" || Directory.Exists(foldPath) == false)
+            {
+                System.Windows.Forms.MessageBox.Show("请选择CDM集路径", "提示");
+                return;
+            }
 
             List<string> sName = new List<string>() { };
             m_dicNameToPath.Clear();
@@ -257,6 +269,11 @@ namespace XbimXplorer
             {
                 foldPath = CDMPathNew.Content.ToString();
             }));             
+            if (foldPath == "" || Directory.Exists(foldPath) == false)
+            {
+                System.Windows.Forms.MessageBox.Show("请选择CDM集路径", "提示");
+                return;
+            }
             sName.Clear();
             m_dicNameToPath.Clear();
             //文件夹下所有excel获取
@@ -920,7 +937,16 @@ namespace XbimXplorer
             StruAttData attData = new StruAttData();
             attData.dMBL = 0;
             attData.bChange = false;
-            eachGCL.dGCL = CountGJGCL(eachGCL.sHcdmclass, sPath, ref sType, ref attData);
+            // A sheet that cannot be read is reported and skipped like a badly named file.
+            try
+            {
+                eachGCL.dGCL = CountGJGCL(eachGCL.sHcdmclass, sPath, ref sType, ref attData);
+            }
+            catch (Exception ex)
+            {
+                System.Windows.Forms.MessageBox.Show("发生错误！" + sPath + " " + ex.Message, "错误");
+                return false;
+            }
             eachGCL.dMBL = attData.dMBL;
             eachGCL.bChange = attData.bChange;
             eachGCL.sType = sType;
@@ -1194,7 +1220,7 @@ namespace XbimXplorer
         private string CellToString(ICell cell)
         {
             // Formula cells are read as numeric first; a text result throws and falls back to the
-            // string value, with a message box shown.
+            // string value, and an error result gives "".
             string sData = "";
             switch (cell.CellType)
             {
@@ -1209,10 +1235,9 @@ namespace XbimXplorer
                     {
                         sData = cell.NumericCellValue.ToString();
                     }
-                    catch (Exception ex)
+                    catch (Exception)
                     {
-                        sData = cell.StringCellValue;
-                        System.Windows.Forms.MessageBox.Show("dr[i] = cell.StringCellValue;" + ex.Message, "提示");
+                        sData = cell.CachedFormulaResultType == CellType.String ? cell.StringCellValue : "";
                     }
                     break;
                 default:
@@ -1239,10 +1264,9 @@ namespace XbimXplorer
                     {
                         dReturnValue = cell.NumericCellValue;
                     }
-                    catch (Exception ex)
+                    catch (Exception)
                     {
-                        dReturnValue = StrToDouble(cell.StringCellValue);
-                        System.Windows.Forms.MessageBox.Show("dr[i] = cell.StringCellValue;" + ex.Message, "提示");
+                        dReturnValue = cell.CachedFormulaResultType == CellType.String ? StrToDouble(cell.StringCellValue) : 0;
                     }
                     break;
                 default:
@@ -1685,7 +1709,10 @@ namespace XbimXplorer
                 string sName = f.Name;
                 // Replace removes every occurrence of the extension text, not only the trailing
                 // one.
-                sName = sName.Replace(f.Extension, "");
+                if (f.Extension != "")
+                {
+                    sName = sName.Replace(f.Extension, "");
+                }
                 // Names containing "~$" are Office lock files for open workbooks and cannot be
                 // parsed as components.
                 if (sName.Contains("~$"))   //临时文件跳过

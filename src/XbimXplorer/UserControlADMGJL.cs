@@ -43,8 +43,14 @@ namespace XbimXplorer
         {
             this.Close();
         }
+        Thread m_threadCount;
         private void BtClickCDMPath(object sender, RoutedEventArgs e)
         {
+            // A count still running keeps its folder; the click is ignored.
+            if (m_threadCount != null && m_threadCount.IsAlive)
+            {
+                return;
+            }
             try
             {
                 VistaFolderBrowserDialog dialog = new VistaFolderBrowserDialog();
@@ -55,8 +61,8 @@ namespace XbimXplorer
                     // Counting runs off the UI thread. Every control access in the worker goes
                     // through Dispatcher.Invoke, and the message boxes there are WinForms ones,
                     // which do not need the dispatcher.
-                    Thread t1 = new Thread(new ThreadStart(CountGJLThread));
-                    t1.Start();
+                    m_threadCount = new Thread(new ThreadStart(CountGJLThread));
+                    m_threadCount.Start();
                 }
             }
             catch (Exception ex)
@@ -491,7 +497,16 @@ namespace XbimXplorer
             m_setFloor.Add(itemStruEachGCL.iFloor);
 
             string sType = "";
-            itemStruEachGCL.dGCL = CountGJGCL(itemStruEachGCL.sHcdmclass, sPath, ref sType);
+            // A sheet that cannot be read is reported and skipped like a badly named file.
+            try
+            {
+                itemStruEachGCL.dGCL = CountGJGCL(itemStruEachGCL.sHcdmclass, sPath, ref sType);
+            }
+            catch (Exception ex)
+            {
+                System.Windows.Forms.MessageBox.Show("发生错误！" + sPath + " " + ex.Message, "错误");
+                return false;
+            }
             itemStruEachGCL.sType = sType;
             itemStruEachGCL.sFullPath = sPath;
             m_listStruEachGCL.Add(itemStruEachGCL);
@@ -678,15 +693,14 @@ namespace XbimXplorer
                     break;
                 case CellType.Formula:
                     // A formula cell whose cached result is not numeric throws here and is read as
-                    // text instead, and the user is shown a message.
+                    // text instead; an error result gives "".
                     try
                     {
                         str = cell.NumericCellValue.ToString();
                     }
-                    catch (Exception ex)
+                    catch (Exception)
                     {
-                        str = cell.StringCellValue;
-                        System.Windows.Forms.MessageBox.Show("dr[i] = cell.StringCellValue;" + ex.Message, "提示");
+                        str = cell.CachedFormulaResultType == CellType.String ? cell.StringCellValue : "";
                     }
                     break;
                 case CellType.Numeric:
@@ -717,12 +731,11 @@ namespace XbimXplorer
                     {
                         dVal = cell.NumericCellValue;
                     }
-                    catch (Exception ex)
+                    catch (Exception)
                     {
                         // A formula cell with text is parsed as a number, giving 0 if it cannot be
-                        // parsed, and a message is shown.
-                        dVal = StrToDouble(cell.StringCellValue);
-                        System.Windows.Forms.MessageBox.Show("dr[i] = cell.StringCellValue;" + ex.Message, "提示");
+                        // parsed; an error result gives 0.
+                        dVal = cell.CachedFormulaResultType == CellType.String ? StrToDouble(cell.StringCellValue) : 0;
                     }
                     break;
                 case CellType.Numeric:
@@ -1156,7 +1169,10 @@ namespace XbimXplorer
                 string sName = file.Name;
                 // The base name is the dictionary key, so the same name under different subfolders
                 // or with a different extension collides. Only the first one found is kept.
-                sName = sName.Replace(file.Extension, "");
+                if (file.Extension != "")
+                {
+                    sName = sName.Replace(file.Extension, "");
+                }
                 // Skips the lock files that Excel creates while a workbook is open.
                 if (sName.Contains("~$"))//excel打开时的临时文件
                 {
