@@ -138,7 +138,7 @@ namespace IE_WPF_WinForms
         private bool m_bImportCDMOrign;
         private int m_iComponentID;
         private bool m_bUpdateMode;
-        private bool m_bMultiThead;
+        private bool m_bMultiThread;
         private double m_dOffsetX;
         private double m_dOffsetY;
         public enum MyEnumColorCall
@@ -289,7 +289,7 @@ namespace IE_WPF_WinForms
         private Dictionary<string, string> m_dicNameToPath = new Dictionary<string, string>();
         private List<GjType> m_listGjType = new List<GjType>();
         private Dictionary<string, string> m_dicTypeCodeToName = new Dictionary<string, string>();
-        private List<CDMCompoment> m_listCMDCom = new List<CDMCompoment>();
+        private List<CDMCompoment> m_listCDMCom = new List<CDMCompoment>();
         private SortedDictionary<int, List<CDMCompoment>> m_dicTimeToCom = new SortedDictionary<int, List<CDMCompoment>>();
         private Dictionary<int, CDMCompoment> m_dicIDToCom = new Dictionary<int, CDMCompoment>();
         private Dictionary<int, CDMTypeAndPath> m_dicIDToTypeAndPath = new Dictionary<int, CDMTypeAndPath>();
@@ -306,7 +306,7 @@ namespace IE_WPF_WinForms
             m_iComponentID = 0;
             m_bUpdateMode = false;
             m_bImportCDMOrign = false;
-            m_bMultiThead = true;
+            m_bMultiThread = true;
             //handles new command(nothing has to be done here)
             CommandBinding binding = new CommandBinding(IECommands.New);
             binding.Executed += new ExecutedRoutedEventHandler(NewCommand_Executed);
@@ -1046,7 +1046,7 @@ namespace IE_WPF_WinForms
                     m_iComponentID = 0;
                     m_dicNameToPath.Clear();
                     m_listGjType.Clear();
-                    m_listCMDCom.Clear();
+                    m_listCDMCom.Clear();
                     m_dicTimeToCom.Clear();
                     m_dicIDToCom.Clear();
                     m_dicIDToTypeAndPath.Clear();
@@ -1068,7 +1068,7 @@ namespace IE_WPF_WinForms
 
                     // The multi-threaded path runs on a separate thread, so this handler returns
                     // at once and the window stays responsive.
-                    if (m_bMultiThead)
+                    if (m_bMultiThread)
                     {
                         System.Threading.Thread t = new System.Threading.Thread(ImportCDMDataThread);
                         t.Start();
@@ -1226,15 +1226,15 @@ namespace IE_WPF_WinForms
             {
                 //开始建模
                 DrawGraphMultiThread();
-                if (m_bMultiThead)//多线程所有的工作全放在后台静默线程里面执行
+                if (m_bMultiThread)//多线程所有的工作全放在后台静默线程里面执行
                 {
                     ProgressInit();
 
-                    int iAll = m_listCMDCom.Count;
+                    int iAll = m_listCDMCom.Count;
                     ProgressSet(iAll);
 
                     int i = 0;
-                    foreach (CDMCompoment itemCom in m_listCMDCom)
+                    foreach (CDMCompoment itemCom in m_listCDMCom)
                     {
                         // One Invoke per component keeps each UI call short, so the window
                         // repaints and the bar advances between them. A foreach variable is fresh
@@ -1307,8 +1307,8 @@ namespace IE_WPF_WinForms
             {
                 using (FileStream fs = new FileStream(filePath, FileMode.Open, FileAccess.Read))
                 {
-                    NPOI.XSSF.UserModel.XSSFWorkbook hssfworkbook = new NPOI.XSSF.UserModel.XSSFWorkbook(fs);
-                    NPOI.SS.UserModel.ISheet sheet = hssfworkbook.GetSheetAt(0);
+                    NPOI.XSSF.UserModel.XSSFWorkbook xssfworkbook = new NPOI.XSSF.UserModel.XSSFWorkbook(fs);
+                    NPOI.SS.UserModel.ISheet sheet = xssfworkbook.GetSheetAt(0);
 
                     //表头  
                     for (int i = 0; i < iMaxCol; i++)
@@ -1626,7 +1626,7 @@ namespace IE_WPF_WinForms
             lock (lockThis)
             {
 
-                m_listCMDCom.Add(cdmCom);
+                m_listCDMCom.Add(cdmCom);
                 // Components with the same day number share one list. The SortedDictionary keeps
                 // the groups in ascending day order, which SchSim relies on when replaying the
                 // schedule.
@@ -1661,7 +1661,7 @@ namespace IE_WPF_WinForms
                 // files opened. ProgressBegin waits for the UI thread while lockThis is held. The
                 // UI thread must therefore never block on lockThis during an import, or both sides
                 // wait for each other.
-                ProgressBegin(int.Parse(m_listCMDCom.Count.ToString()), "读取EXCEL文件", "文件");
+                ProgressBegin(int.Parse(m_listCDMCom.Count.ToString()), "读取EXCEL文件", "文件");
 
             }
 
@@ -1697,33 +1697,33 @@ namespace IE_WPF_WinForms
                 }
                 else
                 {
-                    NPOI.XSSF.UserModel.XSSFWorkbook hssfworkbook = new NPOI.XSSF.UserModel.XSSFWorkbook(fileStream);
+                    NPOI.XSSF.UserModel.XSSFWorkbook xssfworkbook = new NPOI.XSSF.UserModel.XSSFWorkbook(fileStream);
 
-                    int sheetIndex = hssfworkbook.ActiveSheetIndex;
-                    sheet = hssfworkbook.GetSheetAt(sheetIndex);
+                    int sheetIndex = xssfworkbook.ActiveSheetIndex;
+                    sheet = xssfworkbook.GetSheetAt(sheetIndex);
                 }
                 fileStream.Close();
             }
 
-            double dSideSizeX = CellToDouble(sheet.GetRow(29).GetCell(7)); // H30
-            double dSideSizeY = CellToDouble(sheet.GetRow(30).GetCell(7)); // H31
-            double dSideSizeZ = CellToDouble(sheet.GetRow(31).GetCell(7)); // H32
-            double dLocMidPointX = CellToDouble(sheet.GetRow(33).GetCell(7)); // H34
-            double dLocMidPointY = CellToDouble(sheet.GetRow(34).GetCell(7)); // H35
-            double dLocBotPointZ = CellToDouble(sheet.GetRow(35).GetCell(7)); // H36
+            double dLocMidPointX = CellToDouble(sheet.GetRow(29).GetCell(7)); // H30
+            double dLocMidPointY = CellToDouble(sheet.GetRow(30).GetCell(7)); // H31
+            double dLocTopPointZ = CellToDouble(sheet.GetRow(31).GetCell(7)); // H32
+            double dSideSizeX = CellToDouble(sheet.GetRow(33).GetCell(7)); // H34
+            double dSideSizeY = CellToDouble(sheet.GetRow(34).GetCell(7)); // H35
+            double dSideSizeZ = CellToDouble(sheet.GetRow(35).GetCell(7)); // H36
 
             // The footprint is centred on H30/H31, with full extent H34 in X and H35 in Y. For
             // example, H30 = 1000 and H34 = 600 give X from 700 to 1300.
-            double dMinX = dSideSizeX - dLocMidPointX / 2;
-            double dMaxX = dSideSizeX + dLocMidPointX / 2;
-            double dMinY = dSideSizeY - dLocMidPointY / 2;
-            double dMaxY = dSideSizeY + dLocMidPointY / 2;
+            double dMinX = dLocMidPointX - dSideSizeX / 2;
+            double dMaxX = dLocMidPointX + dSideSizeX / 2;
+            double dMinY = dLocMidPointY - dSideSizeY / 2;
+            double dMaxY = dLocMidPointY + dSideSizeY / 2;
 
             cdmCom.m_strNumber = sName;
             CDMPt3D[] arrCDMPt3d = new CDMPt3D[4];
             // The base sits at H32 − H36. The corners run (min,min), (max,min), (max,max),
             // (min,max); each point copies the previous one and changes a single coordinate.
-            arrCDMPt3d[0] = new CDMPt3D(dMinX, dMinY, dSideSizeZ - dLocBotPointZ);
+            arrCDMPt3d[0] = new CDMPt3D(dMinX, dMinY, dLocTopPointZ - dSideSizeZ);
             arrCDMPt3d[1] = new CDMPt3D(arrCDMPt3d[0]);
             arrCDMPt3d[1].m_dX = dMaxX;
             arrCDMPt3d[2] = new CDMPt3D(arrCDMPt3d[1]);
@@ -1731,7 +1731,7 @@ namespace IE_WPF_WinForms
             arrCDMPt3d[3] = new CDMPt3D(arrCDMPt3d[2]);
             arrCDMPt3d[3].m_dX = dMinX;
             cdmCom.m_arrPt3D = arrCDMPt3d;
-            cdmCom.m_dHeight = dLocBotPointZ;
+            cdmCom.m_dHeight = dSideSizeZ;
             MyColor myColor = new MyColor();
             myColor.m_dRed = 255;
             myColor.m_dGreen = 255;
@@ -1776,10 +1776,10 @@ namespace IE_WPF_WinForms
                 }
                 else
                 {
-                    NPOI.XSSF.UserModel.XSSFWorkbook hssfworkbook = new NPOI.XSSF.UserModel.XSSFWorkbook(fileStream);
+                    NPOI.XSSF.UserModel.XSSFWorkbook xssfworkbook = new NPOI.XSSF.UserModel.XSSFWorkbook(fileStream);
 
-                    int sheetIndex = hssfworkbook.ActiveSheetIndex;
-                    sheet = hssfworkbook.GetSheetAt(sheetIndex);
+                    int sheetIndex = xssfworkbook.ActiveSheetIndex;
+                    sheet = xssfworkbook.GetSheetAt(sheetIndex);
                 }
                 fileStream.Close();
             }
@@ -1848,10 +1848,10 @@ namespace IE_WPF_WinForms
                 }
                 else
                 {
-                    NPOI.XSSF.UserModel.XSSFWorkbook hssfworkbook = new NPOI.XSSF.UserModel.XSSFWorkbook(fileStream);
+                    NPOI.XSSF.UserModel.XSSFWorkbook xssfworkbook = new NPOI.XSSF.UserModel.XSSFWorkbook(fileStream);
 
-                    int sheetIndex = hssfworkbook.ActiveSheetIndex;
-                    sheet = hssfworkbook.GetSheetAt(sheetIndex);
+                    int sheetIndex = xssfworkbook.ActiveSheetIndex;
+                    sheet = xssfworkbook.GetSheetAt(sheetIndex);
                 }
                 fileStream.Close();
             }
@@ -1976,10 +1976,10 @@ namespace IE_WPF_WinForms
                 }
                 else
                 {
-                    NPOI.XSSF.UserModel.XSSFWorkbook hssfworkbook = new NPOI.XSSF.UserModel.XSSFWorkbook(fileStream);
+                    NPOI.XSSF.UserModel.XSSFWorkbook xssfworkbook = new NPOI.XSSF.UserModel.XSSFWorkbook(fileStream);
 
-                    int sheetIndex = hssfworkbook.ActiveSheetIndex;
-                    sheet = hssfworkbook.GetSheetAt(sheetIndex);
+                    int sheetIndex = xssfworkbook.ActiveSheetIndex;
+                    sheet = xssfworkbook.GetSheetAt(sheetIndex);
                 }
                 fileStream.Close();
             }
@@ -2321,10 +2321,10 @@ namespace IE_WPF_WinForms
                 }
                 else
                 {
-                    NPOI.XSSF.UserModel.XSSFWorkbook hssfworkbook = new NPOI.XSSF.UserModel.XSSFWorkbook(fileStream);
+                    NPOI.XSSF.UserModel.XSSFWorkbook xssfworkbook = new NPOI.XSSF.UserModel.XSSFWorkbook(fileStream);
 
                     int sheetIndex = 0;
-                    sheet = hssfworkbook.GetSheetAt(sheetIndex);
+                    sheet = xssfworkbook.GetSheetAt(sheetIndex);
                 }
                 fileStream.Close();
             }
@@ -2383,10 +2383,10 @@ namespace IE_WPF_WinForms
                 }
                 else
                 {
-                    NPOI.XSSF.UserModel.XSSFWorkbook hssfworkbook = new NPOI.XSSF.UserModel.XSSFWorkbook(fileStream);
+                    NPOI.XSSF.UserModel.XSSFWorkbook xssfworkbook = new NPOI.XSSF.UserModel.XSSFWorkbook(fileStream);
 
                     int sheetIndex = 0;
-                    sheet = hssfworkbook.GetSheetAt(sheetIndex);
+                    sheet = xssfworkbook.GetSheetAt(sheetIndex);
                 }
                 fileStream.Close();
             }
@@ -2628,10 +2628,10 @@ namespace IE_WPF_WinForms
                 }
                 else
                 {
-                    NPOI.XSSF.UserModel.XSSFWorkbook hssfworkbook = new NPOI.XSSF.UserModel.XSSFWorkbook(fileStream);
+                    NPOI.XSSF.UserModel.XSSFWorkbook xssfworkbook = new NPOI.XSSF.UserModel.XSSFWorkbook(fileStream);
 
-                    int sheetIndex = hssfworkbook.ActiveSheetIndex;
-                    sheet = hssfworkbook.GetSheetAt(sheetIndex);
+                    int sheetIndex = xssfworkbook.ActiveSheetIndex;
+                    sheet = xssfworkbook.GetSheetAt(sheetIndex);
                 }
                 fileStream.Close();
             }
@@ -2647,8 +2647,8 @@ namespace IE_WPF_WinForms
             double dLenW = CellToDouble(sheet.GetRow(30).GetCell(7)); // H31
             double dLenD = CellToDouble(sheet.GetRow(31).GetCell(7)); // H32
             double dHeight = CellToDouble(sheet.GetRow(33).GetCell(7)); // H34
-            double dWinOffX = CellToDouble(sheet.GetRow(34).GetCell(7)); // H35
-            double dWinOffZ = CellToDouble(sheet.GetRow(35).GetCell(7)); // H36
+            double dThickW = CellToDouble(sheet.GetRow(34).GetCell(7)); // H35
+            double dThickD = CellToDouble(sheet.GetRow(35).GetCell(7)); // H36
             double iIsDoor = CellToDouble(sheet.GetRow(38).GetCell(7)); // H39               
             double dDoorOffX = CellToDouble(sheet.GetRow(39).GetCell(7)); // H40
             double dDoorOffZ = CellToDouble(sheet.GetRow(40).GetCell(7)); // H41
@@ -2674,11 +2674,11 @@ namespace IE_WPF_WinForms
                 // 1900–2100.
                 CDMPt3D[] arrCdmPt3d = new CDMPt3D[4];
                 arrCdmPt3d[0] = new CDMPt3D(ptMin);
-                arrCdmPt3d[0].m_dY -= dWinOffX * 0.5;
+                arrCdmPt3d[0].m_dY -= dThickW * 0.5;
                 arrCdmPt3d[1] = new CDMPt3D(arrCdmPt3d[0]);
                 arrCdmPt3d[1].m_dX += dLenW;
                 arrCdmPt3d[2] = new CDMPt3D(arrCdmPt3d[1]);
-                arrCdmPt3d[2].m_dY += dWinOffX;
+                arrCdmPt3d[2].m_dY += dThickW;
                 arrCdmPt3d[3] = new CDMPt3D(arrCdmPt3d[2]);
                 arrCdmPt3d[3].m_dX -= dLenW;
                 cdmCom.m_arrPt3D = arrCdmPt3d;
@@ -2689,82 +2689,82 @@ namespace IE_WPF_WinForms
                 if (iType2 == 1)
                 {
                     arrCdmPt3d[0] = new CDMPt3D(ptMin);
-                    arrCdmPt3d[0].m_dX -= dWinOffZ * 0.5;
-                    arrCdmPt3d[0].m_dY -= dWinOffX * 0.5;
+                    arrCdmPt3d[0].m_dX -= dThickD * 0.5;
+                    arrCdmPt3d[0].m_dY -= dThickW * 0.5;
                     arrCdmPt3d[1] = new CDMPt3D(arrCdmPt3d[0]);
-                    arrCdmPt3d[1].m_dX += dWinOffZ * 0.5 + dLenW;
+                    arrCdmPt3d[1].m_dX += dThickD * 0.5 + dLenW;
                     arrCdmPt3d[2] = new CDMPt3D(arrCdmPt3d[1]);
-                    arrCdmPt3d[2].m_dY += dWinOffX;
+                    arrCdmPt3d[2].m_dY += dThickW;
                     arrCdmPt3d[3] = new CDMPt3D(arrCdmPt3d[2]);
-                    arrCdmPt3d[3].m_dX -= dLenW - dWinOffZ * 0.5;
+                    arrCdmPt3d[3].m_dX -= dLenW - dThickD * 0.5;
                     arrCdmPt3d[4] = new CDMPt3D(arrCdmPt3d[3]);
-                    arrCdmPt3d[4].m_dY += dLenD - dWinOffX * 0.5;
+                    arrCdmPt3d[4].m_dY += dLenD - dThickW * 0.5;
                     arrCdmPt3d[5] = new CDMPt3D(arrCdmPt3d[4]);
-                    arrCdmPt3d[5].m_dX -= dWinOffZ;
+                    arrCdmPt3d[5].m_dX -= dThickD;
                 }
                 else if (iType2 == 2)
                 {
                     arrCdmPt3d[0] = new CDMPt3D(ptMin);
-                    arrCdmPt3d[0].m_dX += dWinOffZ * 0.5;
-                    arrCdmPt3d[0].m_dY -= dWinOffX * 0.5;
+                    arrCdmPt3d[0].m_dX += dThickD * 0.5;
+                    arrCdmPt3d[0].m_dY -= dThickW * 0.5;
                     arrCdmPt3d[1] = new CDMPt3D(arrCdmPt3d[0]);
-                    arrCdmPt3d[1].m_dY += dWinOffX * 0.5 + dLenD;
+                    arrCdmPt3d[1].m_dY += dThickW * 0.5 + dLenD;
                     arrCdmPt3d[2] = new CDMPt3D(arrCdmPt3d[1]);
-                    arrCdmPt3d[2].m_dX -= dWinOffZ;
+                    arrCdmPt3d[2].m_dX -= dThickD;
                     arrCdmPt3d[3] = new CDMPt3D(arrCdmPt3d[2]);
-                    arrCdmPt3d[3].m_dY -= dLenD - dWinOffX * 0.5;
+                    arrCdmPt3d[3].m_dY -= dLenD - dThickW * 0.5;
                     arrCdmPt3d[4] = new CDMPt3D(arrCdmPt3d[3]);
-                    arrCdmPt3d[4].m_dX -= dLenW - dWinOffZ * 0.5;
+                    arrCdmPt3d[4].m_dX -= dLenW - dThickD * 0.5;
                     arrCdmPt3d[5] = new CDMPt3D(arrCdmPt3d[4]);
-                    arrCdmPt3d[5].m_dY -= dWinOffX;
+                    arrCdmPt3d[5].m_dY -= dThickW;
                 }
                 else if (iType2 == 3)
                 {
                     arrCdmPt3d[0] = new CDMPt3D(ptMin);
-                    arrCdmPt3d[0].m_dX -= dWinOffX * 0.5;
-                    arrCdmPt3d[0].m_dY += dWinOffZ * 0.5;
+                    arrCdmPt3d[0].m_dX -= dThickW * 0.5;
+                    arrCdmPt3d[0].m_dY += dThickD * 0.5;
                     arrCdmPt3d[1] = new CDMPt3D(arrCdmPt3d[0]);
-                    arrCdmPt3d[1].m_dY -= dWinOffZ * 0.5 + dLenW;
+                    arrCdmPt3d[1].m_dY -= dThickD * 0.5 + dLenW;
                     arrCdmPt3d[2] = new CDMPt3D(arrCdmPt3d[1]);
-                    arrCdmPt3d[2].m_dX += dWinOffX;
+                    arrCdmPt3d[2].m_dX += dThickW;
                     arrCdmPt3d[3] = new CDMPt3D(arrCdmPt3d[2]);
-                    arrCdmPt3d[3].m_dY += dLenW - dWinOffZ * 0.5;
+                    arrCdmPt3d[3].m_dY += dLenW - dThickD * 0.5;
                     arrCdmPt3d[4] = new CDMPt3D(arrCdmPt3d[3]);
-                    arrCdmPt3d[4].m_dX += dLenD - dWinOffX * 0.5;
+                    arrCdmPt3d[4].m_dX += dLenD - dThickW * 0.5;
                     arrCdmPt3d[5] = new CDMPt3D(arrCdmPt3d[4]);
-                    arrCdmPt3d[5].m_dY += dWinOffZ;
+                    arrCdmPt3d[5].m_dY += dThickD;
                 }
                 else if (iType2 == 4)
                 {
                     arrCdmPt3d[0] = new CDMPt3D(ptMin);
-                    arrCdmPt3d[0].m_dX += dWinOffX * 0.5;
-                    arrCdmPt3d[0].m_dY += dWinOffZ * 0.5;
+                    arrCdmPt3d[0].m_dX += dThickW * 0.5;
+                    arrCdmPt3d[0].m_dY += dThickD * 0.5;
                     arrCdmPt3d[1] = new CDMPt3D(arrCdmPt3d[0]);
-                    arrCdmPt3d[1].m_dX -= dWinOffX * 0.5 + dLenD;
+                    arrCdmPt3d[1].m_dX -= dThickW * 0.5 + dLenD;
                     arrCdmPt3d[2] = new CDMPt3D(arrCdmPt3d[1]);
-                    arrCdmPt3d[2].m_dY -= dWinOffZ;
+                    arrCdmPt3d[2].m_dY -= dThickD;
                     arrCdmPt3d[3] = new CDMPt3D(arrCdmPt3d[2]);
-                    arrCdmPt3d[3].m_dX += dLenD - dWinOffX * 0.5;
+                    arrCdmPt3d[3].m_dX += dLenD - dThickW * 0.5;
                     arrCdmPt3d[4] = new CDMPt3D(arrCdmPt3d[3]);
-                    arrCdmPt3d[4].m_dY -= dLenW - dWinOffZ * 0.5;
+                    arrCdmPt3d[4].m_dY -= dLenW - dThickD * 0.5;
                     arrCdmPt3d[5] = new CDMPt3D(arrCdmPt3d[4]);
-                    arrCdmPt3d[5].m_dX += dWinOffX;
+                    arrCdmPt3d[5].m_dX += dThickW;
                 }
                 else
                 {
                     arrCdmPt3d[0] = new CDMPt3D(ptMin);
-                    arrCdmPt3d[0].m_dX -= dWinOffZ * 0.5;
-                    arrCdmPt3d[0].m_dY -= dWinOffX * 0.5;
+                    arrCdmPt3d[0].m_dX -= dThickD * 0.5;
+                    arrCdmPt3d[0].m_dY -= dThickW * 0.5;
                     arrCdmPt3d[1] = new CDMPt3D(arrCdmPt3d[0]);
-                    arrCdmPt3d[1].m_dX += dWinOffZ * 0.5 + dLenW;
+                    arrCdmPt3d[1].m_dX += dThickD * 0.5 + dLenW;
                     arrCdmPt3d[2] = new CDMPt3D(arrCdmPt3d[1]);
-                    arrCdmPt3d[2].m_dY += dWinOffX;
+                    arrCdmPt3d[2].m_dY += dThickW;
                     arrCdmPt3d[3] = new CDMPt3D(arrCdmPt3d[2]);
-                    arrCdmPt3d[3].m_dX -= dLenW - dWinOffZ * 0.5;
+                    arrCdmPt3d[3].m_dX -= dLenW - dThickD * 0.5;
                     arrCdmPt3d[4] = new CDMPt3D(arrCdmPt3d[3]);
-                    arrCdmPt3d[4].m_dY += dLenD - dWinOffX * 0.5;
+                    arrCdmPt3d[4].m_dY += dLenD - dThickW * 0.5;
                     arrCdmPt3d[5] = new CDMPt3D(arrCdmPt3d[4]);
-                    arrCdmPt3d[5].m_dX -= dWinOffZ;
+                    arrCdmPt3d[5].m_dX -= dThickD;
                 }
                 cdmCom.m_arrPt3D = arrCdmPt3d;
             }
@@ -2776,102 +2776,102 @@ namespace IE_WPF_WinForms
                 {
                     arrCdmPt3d[0] = new CDMPt3D(ptMin);
                     arrCdmPt3d[0].m_dX -= dLenW;
-                    arrCdmPt3d[0].m_dY -= dWinOffX * 0.5;
+                    arrCdmPt3d[0].m_dY -= dThickW * 0.5;
                     arrCdmPt3d[1] = new CDMPt3D(arrCdmPt3d[0]);
                     arrCdmPt3d[1].m_dX += 2 * dLenW;
                     arrCdmPt3d[2] = new CDMPt3D(arrCdmPt3d[1]);
-                    arrCdmPt3d[2].m_dY += dWinOffX;
+                    arrCdmPt3d[2].m_dY += dThickW;
                     arrCdmPt3d[3] = new CDMPt3D(arrCdmPt3d[2]);
-                    arrCdmPt3d[3].m_dX -= dLenW - dWinOffZ * 0.5;
+                    arrCdmPt3d[3].m_dX -= dLenW - dThickD * 0.5;
                     arrCdmPt3d[4] = new CDMPt3D(arrCdmPt3d[3]);
                     arrCdmPt3d[4].m_dY += dLenD;
                     arrCdmPt3d[5] = new CDMPt3D(arrCdmPt3d[4]);
-                    arrCdmPt3d[5].m_dX -= dWinOffZ;
+                    arrCdmPt3d[5].m_dX -= dThickD;
                     arrCdmPt3d[6] = new CDMPt3D(arrCdmPt3d[5]);
                     arrCdmPt3d[6].m_dY -= dLenD;
                     arrCdmPt3d[7] = new CDMPt3D(arrCdmPt3d[6]);
-                    arrCdmPt3d[7].m_dX -= dLenW - dWinOffZ * 0.5;
+                    arrCdmPt3d[7].m_dX -= dLenW - dThickD * 0.5;
                 }
                 else if (iType2 == 2)
                 {
                     arrCdmPt3d[0] = new CDMPt3D(ptMin);
                     arrCdmPt3d[0].m_dX -= dLenW;
-                    arrCdmPt3d[0].m_dY -= dWinOffX * 0.5;
+                    arrCdmPt3d[0].m_dY -= dThickW * 0.5;
                     arrCdmPt3d[1] = new CDMPt3D(arrCdmPt3d[0]);
-                    arrCdmPt3d[1].m_dX += dLenW - dWinOffZ * 0.5;
+                    arrCdmPt3d[1].m_dX += dLenW - dThickD * 0.5;
                     arrCdmPt3d[2] = new CDMPt3D(arrCdmPt3d[1]);
-                    arrCdmPt3d[2].m_dY -= dLenD - dWinOffX * 0.5;
+                    arrCdmPt3d[2].m_dY -= dLenD - dThickW * 0.5;
                     arrCdmPt3d[3] = new CDMPt3D(arrCdmPt3d[2]);
-                    arrCdmPt3d[3].m_dX += dWinOffZ;
+                    arrCdmPt3d[3].m_dX += dThickD;
                     arrCdmPt3d[4] = new CDMPt3D(arrCdmPt3d[3]);
-                    arrCdmPt3d[4].m_dY += dLenD - dWinOffX * 0.5;
+                    arrCdmPt3d[4].m_dY += dLenD - dThickW * 0.5;
                     arrCdmPt3d[5] = new CDMPt3D(arrCdmPt3d[4]);
-                    arrCdmPt3d[5].m_dX += dLenW - dWinOffZ * 0.5;
+                    arrCdmPt3d[5].m_dX += dLenW - dThickD * 0.5;
                     arrCdmPt3d[6] = new CDMPt3D(arrCdmPt3d[5]);
-                    arrCdmPt3d[6].m_dY += dWinOffX;
+                    arrCdmPt3d[6].m_dY += dThickW;
                     arrCdmPt3d[7] = new CDMPt3D(arrCdmPt3d[6]);
                     arrCdmPt3d[7].m_dX -= dLenW * 2.0;
                 }
                 else if (iType2 == 3)
                 {
                     arrCdmPt3d[0] = new CDMPt3D(ptMin);
-                    arrCdmPt3d[0].m_dX -= dWinOffX * 0.5;
+                    arrCdmPt3d[0].m_dX -= dThickW * 0.5;
                     arrCdmPt3d[0].m_dY -= dLenW;
                     arrCdmPt3d[1] = new CDMPt3D(arrCdmPt3d[0]);
-                    arrCdmPt3d[1].m_dX += dWinOffX;
+                    arrCdmPt3d[1].m_dX += dThickW;
                     arrCdmPt3d[2] = new CDMPt3D(arrCdmPt3d[1]);
-                    arrCdmPt3d[2].m_dY += dLenW - dWinOffZ * 0.5;
+                    arrCdmPt3d[2].m_dY += dLenW - dThickD * 0.5;
                     arrCdmPt3d[3] = new CDMPt3D(arrCdmPt3d[2]);
-                    arrCdmPt3d[3].m_dX += dLenD - dWinOffX * 0.5;
+                    arrCdmPt3d[3].m_dX += dLenD - dThickW * 0.5;
                     arrCdmPt3d[4] = new CDMPt3D(arrCdmPt3d[3]);
-                    arrCdmPt3d[4].m_dY += dWinOffZ;
+                    arrCdmPt3d[4].m_dY += dThickD;
                     arrCdmPt3d[5] = new CDMPt3D(arrCdmPt3d[4]);
-                    arrCdmPt3d[5].m_dX -= dLenD - dWinOffX * 0.5;
+                    arrCdmPt3d[5].m_dX -= dLenD - dThickW * 0.5;
                     arrCdmPt3d[6] = new CDMPt3D(arrCdmPt3d[5]);
-                    arrCdmPt3d[6].m_dY += dLenW - dWinOffZ * 0.5;
+                    arrCdmPt3d[6].m_dY += dLenW - dThickD * 0.5;
                     arrCdmPt3d[7] = new CDMPt3D(arrCdmPt3d[6]);
-                    arrCdmPt3d[7].m_dX -= dWinOffX;
+                    arrCdmPt3d[7].m_dX -= dThickW;
 
                 }
                 else if (iType2 == 4)
                 {
                     arrCdmPt3d[0] = new CDMPt3D(ptMin);
-                    arrCdmPt3d[0].m_dX -= dWinOffX * 0.5;
+                    arrCdmPt3d[0].m_dX -= dThickW * 0.5;
                     arrCdmPt3d[0].m_dY -= dLenW;
                     arrCdmPt3d[1] = new CDMPt3D(arrCdmPt3d[0]);
-                    arrCdmPt3d[1].m_dX += dWinOffX;
+                    arrCdmPt3d[1].m_dX += dThickW;
                     arrCdmPt3d[2] = new CDMPt3D(arrCdmPt3d[1]);
                     arrCdmPt3d[2].m_dY += 2.0 * dLenW;
                     arrCdmPt3d[3] = new CDMPt3D(arrCdmPt3d[2]);
-                    arrCdmPt3d[3].m_dX -= dWinOffX;
+                    arrCdmPt3d[3].m_dX -= dThickW;
                     arrCdmPt3d[4] = new CDMPt3D(arrCdmPt3d[3]);
-                    arrCdmPt3d[4].m_dY -= dLenW - dWinOffZ * 0.5;
+                    arrCdmPt3d[4].m_dY -= dLenW - dThickD * 0.5;
                     arrCdmPt3d[5] = new CDMPt3D(arrCdmPt3d[4]);
-                    arrCdmPt3d[5].m_dX -= dLenD - dWinOffX * 0.5;
+                    arrCdmPt3d[5].m_dX -= dLenD - dThickW * 0.5;
                     arrCdmPt3d[6] = new CDMPt3D(arrCdmPt3d[5]);
-                    arrCdmPt3d[6].m_dY -= dWinOffZ;
+                    arrCdmPt3d[6].m_dY -= dThickD;
                     arrCdmPt3d[7] = new CDMPt3D(arrCdmPt3d[6]);
-                    arrCdmPt3d[7].m_dX += dLenD - dWinOffX * 0.5;
+                    arrCdmPt3d[7].m_dX += dLenD - dThickW * 0.5;
                 }
                 else
                 {
                     arrCdmPt3d[0] = new CDMPt3D(ptMin);
                     arrCdmPt3d[0].m_dX -= dLenW;
-                    arrCdmPt3d[0].m_dY -= dWinOffX * 0.5;
+                    arrCdmPt3d[0].m_dY -= dThickW * 0.5;
                     arrCdmPt3d[1] = new CDMPt3D(arrCdmPt3d[0]);
                     arrCdmPt3d[1].m_dX += 2 * dLenW;
                     arrCdmPt3d[2] = new CDMPt3D(arrCdmPt3d[1]);
-                    arrCdmPt3d[2].m_dY += dWinOffX;
+                    arrCdmPt3d[2].m_dY += dThickW;
                     arrCdmPt3d[3] = new CDMPt3D(arrCdmPt3d[2]);
-                    arrCdmPt3d[3].m_dX -= dLenW - dWinOffZ * 0.5;
+                    arrCdmPt3d[3].m_dX -= dLenW - dThickD * 0.5;
                     arrCdmPt3d[4] = new CDMPt3D(arrCdmPt3d[3]);
                     arrCdmPt3d[4].m_dY += dLenD;
                     arrCdmPt3d[5] = new CDMPt3D(arrCdmPt3d[4]);
-                    arrCdmPt3d[5].m_dX -= dWinOffZ;
+                    arrCdmPt3d[5].m_dX -= dThickD;
                     arrCdmPt3d[6] = new CDMPt3D(arrCdmPt3d[5]);
                     arrCdmPt3d[6].m_dY -= dLenD;
                     arrCdmPt3d[7] = new CDMPt3D(arrCdmPt3d[6]);
-                    arrCdmPt3d[7].m_dX -= dLenW - dWinOffZ * 0.5;
+                    arrCdmPt3d[7].m_dX -= dLenW - dThickD * 0.5;
                 }
                 cdmCom.m_arrPt3D = arrCdmPt3d;
             }
@@ -2881,103 +2881,103 @@ namespace IE_WPF_WinForms
                 if (iType2 == 1)
                 {
                     arrCdmPt3d[0] = new CDMPt3D(ptMin);
-                    arrCdmPt3d[0].m_dX -= 0.5 * dWinOffZ;
-                    arrCdmPt3d[0].m_dY -= dWinOffX * 0.5;
+                    arrCdmPt3d[0].m_dX -= 0.5 * dThickD;
+                    arrCdmPt3d[0].m_dY -= dThickW * 0.5;
                     arrCdmPt3d[1] = new CDMPt3D(arrCdmPt3d[0]);
-                    arrCdmPt3d[1].m_dX += 0.5 * dWinOffZ + dLenW;
+                    arrCdmPt3d[1].m_dX += 0.5 * dThickD + dLenW;
                     arrCdmPt3d[2] = new CDMPt3D(arrCdmPt3d[1]);
-                    arrCdmPt3d[2].m_dY += dWinOffX;
+                    arrCdmPt3d[2].m_dY += dThickW;
                     arrCdmPt3d[3] = new CDMPt3D(arrCdmPt3d[2]);
-                    arrCdmPt3d[3].m_dX -= dLenW - dWinOffZ * 0.5;
+                    arrCdmPt3d[3].m_dX -= dLenW - dThickD * 0.5;
                     arrCdmPt3d[4] = new CDMPt3D(arrCdmPt3d[3]);
-                    arrCdmPt3d[4].m_dY += dLenD - dWinOffX * 0.5 + dDoorOffZ * 0.5;
+                    arrCdmPt3d[4].m_dY += dLenD - dThickW * 0.5 + dDoorOffZ * 0.5;
                     arrCdmPt3d[5] = new CDMPt3D(arrCdmPt3d[4]);
-                    arrCdmPt3d[5].m_dX -= 0.5 * dWinOffZ + dDoorOffX;
+                    arrCdmPt3d[5].m_dX -= 0.5 * dThickD + dDoorOffX;
                     arrCdmPt3d[6] = new CDMPt3D(arrCdmPt3d[5]);
                     arrCdmPt3d[6].m_dY -= dDoorOffZ;
                     arrCdmPt3d[7] = new CDMPt3D(arrCdmPt3d[6]);
-                    arrCdmPt3d[7].m_dX += dDoorOffX - dWinOffZ * 0.5;
+                    arrCdmPt3d[7].m_dX += dDoorOffX - dThickD * 0.5;
                 }
                 else if (iType2 == 2)
                 {
                     arrCdmPt3d[0] = new CDMPt3D(ptMin);
-                    arrCdmPt3d[0].m_dX -= 0.5 * dWinOffX;
+                    arrCdmPt3d[0].m_dX -= 0.5 * dThickW;
                     arrCdmPt3d[0].m_dY -= dLenW;
                     arrCdmPt3d[1] = new CDMPt3D(arrCdmPt3d[0]);
-                    arrCdmPt3d[1].m_dX += dWinOffX;
+                    arrCdmPt3d[1].m_dX += dThickW;
                     arrCdmPt3d[2] = new CDMPt3D(arrCdmPt3d[1]);
-                    arrCdmPt3d[2].m_dY += dLenW - dWinOffZ * 0.5;
+                    arrCdmPt3d[2].m_dY += dLenW - dThickD * 0.5;
                     arrCdmPt3d[3] = new CDMPt3D(arrCdmPt3d[2]);
-                    arrCdmPt3d[3].m_dX += dLenD - dWinOffX * 0.5 + dDoorOffZ * 0.5;
+                    arrCdmPt3d[3].m_dX += dLenD - dThickW * 0.5 + dDoorOffZ * 0.5;
                     arrCdmPt3d[4] = new CDMPt3D(arrCdmPt3d[3]);
-                    arrCdmPt3d[4].m_dY += 0.5 * dWinOffZ + dDoorOffX;
+                    arrCdmPt3d[4].m_dY += 0.5 * dThickD + dDoorOffX;
                     arrCdmPt3d[5] = new CDMPt3D(arrCdmPt3d[4]);
                     arrCdmPt3d[5].m_dX -= dDoorOffZ;
                     arrCdmPt3d[6] = new CDMPt3D(arrCdmPt3d[5]);
-                    arrCdmPt3d[6].m_dY -= dDoorOffX - dWinOffZ * 0.5;
+                    arrCdmPt3d[6].m_dY -= dDoorOffX - dThickD * 0.5;
                     arrCdmPt3d[7] = new CDMPt3D(arrCdmPt3d[6]);
-                    arrCdmPt3d[7].m_dX -= dLenD - dDoorOffZ * 0.5 + dWinOffX * 0.5;
+                    arrCdmPt3d[7].m_dX -= dLenD - dDoorOffZ * 0.5 + dThickW * 0.5;
                 }
                 else if (iType2 == 3)
                 {
                     arrCdmPt3d[0] = new CDMPt3D(ptMin);
                     arrCdmPt3d[0].m_dX -= dLenW;
-                    arrCdmPt3d[0].m_dY -= dWinOffX * 0.5;
+                    arrCdmPt3d[0].m_dY -= dThickW * 0.5;
                     arrCdmPt3d[1] = new CDMPt3D(arrCdmPt3d[0]);
-                    arrCdmPt3d[1].m_dX += 0.5 * dWinOffZ + dLenW;
+                    arrCdmPt3d[1].m_dX += 0.5 * dThickD + dLenW;
                     arrCdmPt3d[2] = new CDMPt3D(arrCdmPt3d[1]);
-                    arrCdmPt3d[2].m_dY += dLenD - dDoorOffZ * 0.5 + dWinOffX * 0.5;
+                    arrCdmPt3d[2].m_dY += dLenD - dDoorOffZ * 0.5 + dThickW * 0.5;
                     arrCdmPt3d[3] = new CDMPt3D(arrCdmPt3d[2]);
-                    arrCdmPt3d[3].m_dX += dDoorOffX - dWinOffZ * 0.5;
+                    arrCdmPt3d[3].m_dX += dDoorOffX - dThickD * 0.5;
                     arrCdmPt3d[4] = new CDMPt3D(arrCdmPt3d[3]);
                     arrCdmPt3d[4].m_dY += dDoorOffZ;
                     arrCdmPt3d[5] = new CDMPt3D(arrCdmPt3d[4]);
-                    arrCdmPt3d[5].m_dX -= 0.5 * dWinOffZ + dDoorOffX;
+                    arrCdmPt3d[5].m_dX -= 0.5 * dThickD + dDoorOffX;
                     arrCdmPt3d[6] = new CDMPt3D(arrCdmPt3d[5]);
-                    arrCdmPt3d[6].m_dY -= dLenD - dWinOffX * 0.5 + dDoorOffZ * 0.5;
+                    arrCdmPt3d[6].m_dY -= dLenD - dThickW * 0.5 + dDoorOffZ * 0.5;
                     arrCdmPt3d[7] = new CDMPt3D(arrCdmPt3d[6]);
-                    arrCdmPt3d[7].m_dX -= dLenW - dWinOffZ * 0.5;
+                    arrCdmPt3d[7].m_dX -= dLenW - dThickD * 0.5;
 
                 }
                 else if (iType2 == 4)
                 {
                     arrCdmPt3d[0] = new CDMPt3D(ptMin);
                     arrCdmPt3d[0].m_dX -= 0.5 * dDoorOffZ;
-                    arrCdmPt3d[0].m_dY -= dWinOffZ * 0.5;
+                    arrCdmPt3d[0].m_dY -= dThickD * 0.5;
                     arrCdmPt3d[1] = new CDMPt3D(arrCdmPt3d[0]);
-                    arrCdmPt3d[1].m_dX += dLenD - dWinOffX * 0.5 + dDoorOffZ * 0.5;
+                    arrCdmPt3d[1].m_dX += dLenD - dThickW * 0.5 + dDoorOffZ * 0.5;
                     arrCdmPt3d[2] = new CDMPt3D(arrCdmPt3d[1]);
-                    arrCdmPt3d[2].m_dY -= dLenW - dWinOffZ * 0.5;
+                    arrCdmPt3d[2].m_dY -= dLenW - dThickD * 0.5;
                     arrCdmPt3d[3] = new CDMPt3D(arrCdmPt3d[2]);
-                    arrCdmPt3d[3].m_dX += dWinOffX;
+                    arrCdmPt3d[3].m_dX += dThickW;
                     arrCdmPt3d[4] = new CDMPt3D(arrCdmPt3d[3]);
-                    arrCdmPt3d[4].m_dY += dLenW + dWinOffZ * 0.5;
+                    arrCdmPt3d[4].m_dY += dLenW + dThickD * 0.5;
                     arrCdmPt3d[5] = new CDMPt3D(arrCdmPt3d[4]);
-                    arrCdmPt3d[5].m_dX -= dLenD - dDoorOffZ * 0.5 + dWinOffX * 0.5;
+                    arrCdmPt3d[5].m_dX -= dLenD - dDoorOffZ * 0.5 + dThickW * 0.5;
                     arrCdmPt3d[6] = new CDMPt3D(arrCdmPt3d[5]);
-                    arrCdmPt3d[6].m_dY += dDoorOffX - dWinOffZ * 0.5;
+                    arrCdmPt3d[6].m_dY += dDoorOffX - dThickD * 0.5;
                     arrCdmPt3d[7] = new CDMPt3D(arrCdmPt3d[6]);
                     arrCdmPt3d[7].m_dX -= dDoorOffZ;
                 }
                 else
                 {
                     arrCdmPt3d[0] = new CDMPt3D(ptMin);
-                    arrCdmPt3d[0].m_dX -= 0.5 * dWinOffZ;
-                    arrCdmPt3d[0].m_dY -= dWinOffX * 0.5;
+                    arrCdmPt3d[0].m_dX -= 0.5 * dThickD;
+                    arrCdmPt3d[0].m_dY -= dThickW * 0.5;
                     arrCdmPt3d[1] = new CDMPt3D(arrCdmPt3d[0]);
-                    arrCdmPt3d[1].m_dX += 0.5 * dWinOffZ + dLenW;
+                    arrCdmPt3d[1].m_dX += 0.5 * dThickD + dLenW;
                     arrCdmPt3d[2] = new CDMPt3D(arrCdmPt3d[1]);
-                    arrCdmPt3d[2].m_dY += dWinOffX;
+                    arrCdmPt3d[2].m_dY += dThickW;
                     arrCdmPt3d[3] = new CDMPt3D(arrCdmPt3d[2]);
-                    arrCdmPt3d[3].m_dX -= dLenW - dWinOffZ * 0.5;
+                    arrCdmPt3d[3].m_dX -= dLenW - dThickD * 0.5;
                     arrCdmPt3d[4] = new CDMPt3D(arrCdmPt3d[3]);
-                    arrCdmPt3d[4].m_dY += dLenD - dWinOffX * 0.5 + dDoorOffZ * 0.5;
+                    arrCdmPt3d[4].m_dY += dLenD - dThickW * 0.5 + dDoorOffZ * 0.5;
                     arrCdmPt3d[5] = new CDMPt3D(arrCdmPt3d[4]);
-                    arrCdmPt3d[5].m_dX -= 0.5 * dWinOffZ + dDoorOffX;
+                    arrCdmPt3d[5].m_dX -= 0.5 * dThickD + dDoorOffX;
                     arrCdmPt3d[6] = new CDMPt3D(arrCdmPt3d[5]);
                     arrCdmPt3d[6].m_dY -= dDoorOffZ;
                     arrCdmPt3d[7] = new CDMPt3D(arrCdmPt3d[6]);
-                    arrCdmPt3d[7].m_dX += dDoorOffX - dWinOffZ * 0.5;
+                    arrCdmPt3d[7].m_dX += dDoorOffX - dThickD * 0.5;
                 }
                 cdmCom.m_arrPt3D = arrCdmPt3d;
             }
@@ -2985,22 +2985,22 @@ namespace IE_WPF_WinForms
             {
                 CDMPt3D[] arrCdmPt3d = new CDMPt3D[8];
                 arrCdmPt3d[0] = new CDMPt3D(ptMin);
-                arrCdmPt3d[0].m_dY -= dWinOffX * 0.5;
-                arrCdmPt3d[0].m_dX -= 0.5 * dWinOffZ;
+                arrCdmPt3d[0].m_dY -= dThickW * 0.5;
+                arrCdmPt3d[0].m_dX -= 0.5 * dThickD;
                 arrCdmPt3d[1] = new CDMPt3D(arrCdmPt3d[0]);
-                arrCdmPt3d[1].m_dX += 0.5 * dWinOffZ + dLenW;
+                arrCdmPt3d[1].m_dX += 0.5 * dThickD + dLenW;
                 arrCdmPt3d[2] = new CDMPt3D(arrCdmPt3d[1]);
-                arrCdmPt3d[2].m_dY += dWinOffX;
+                arrCdmPt3d[2].m_dY += dThickW;
                 arrCdmPt3d[3] = new CDMPt3D(arrCdmPt3d[2]);
-                arrCdmPt3d[3].m_dX -= dLenW - dWinOffZ * 0.5;
+                arrCdmPt3d[3].m_dX -= dLenW - dThickD * 0.5;
                 arrCdmPt3d[4] = new CDMPt3D(arrCdmPt3d[3]);
                 arrCdmPt3d[4].m_dY += dLenD;
                 arrCdmPt3d[5] = new CDMPt3D(arrCdmPt3d[4]);
-                arrCdmPt3d[5].m_dX -= 0.5 * dWinOffZ + dDoorOffX;
+                arrCdmPt3d[5].m_dX -= 0.5 * dThickD + dDoorOffX;
                 arrCdmPt3d[6] = new CDMPt3D(arrCdmPt3d[5]);
                 arrCdmPt3d[6].m_dY -= dDoorOffZ;
                 arrCdmPt3d[7] = new CDMPt3D(arrCdmPt3d[6]);
-                arrCdmPt3d[7].m_dX += dDoorOffX - dWinOffZ * 0.5;
+                arrCdmPt3d[7].m_dX += dDoorOffX - dThickD * 0.5;
                 cdmCom.m_arrPt3D = arrCdmPt3d;
 
             }
@@ -3043,10 +3043,10 @@ namespace IE_WPF_WinForms
                 }
                 else
                 {
-                    NPOI.XSSF.UserModel.XSSFWorkbook hssfworkbook = new NPOI.XSSF.UserModel.XSSFWorkbook(fileStream);
+                    NPOI.XSSF.UserModel.XSSFWorkbook xssfworkbook = new NPOI.XSSF.UserModel.XSSFWorkbook(fileStream);
 
-                    int sheetIndex = hssfworkbook.ActiveSheetIndex;
-                    sheet = hssfworkbook.GetSheetAt(sheetIndex);
+                    int sheetIndex = xssfworkbook.ActiveSheetIndex;
+                    sheet = xssfworkbook.GetSheetAt(sheetIndex);
                 }
                 fileStream.Close();
             }
@@ -3121,7 +3121,7 @@ namespace IE_WPF_WinForms
                 // During a multi-threaded import nothing is drawn here; ImportCDMDataThread adds
                 // every component to the viewer afterwards, one at a time. Drawing happens here
                 // only on the single-thread path and when a single component is refreshed.
-                if (!m_bMultiThead || m_bUpdateMode)
+                if (!m_bMultiThread || m_bUpdateMode)
                 {
                     this.Dispatcher.Invoke(() =>
                     {
@@ -3154,10 +3154,10 @@ namespace IE_WPF_WinForms
                 }
                 else
                 {
-                    NPOI.XSSF.UserModel.XSSFWorkbook hssfworkbook = new NPOI.XSSF.UserModel.XSSFWorkbook(fileStream);
+                    NPOI.XSSF.UserModel.XSSFWorkbook xssfworkbook = new NPOI.XSSF.UserModel.XSSFWorkbook(fileStream);
 
-                    int sheetIndex = hssfworkbook.ActiveSheetIndex;
-                    sheet = hssfworkbook.GetSheetAt(sheetIndex);
+                    int sheetIndex = xssfworkbook.ActiveSheetIndex;
+                    sheet = xssfworkbook.GetSheetAt(sheetIndex);
                 }
                 fileStream.Close();
             }
@@ -3174,17 +3174,17 @@ namespace IE_WPF_WinForms
             double dStartPos = CellToDouble(sheet.GetRow(29).GetCell(7)); // H30
             double dTransY = CellToDouble(sheet.GetRow(30).GetCell(7)); // H31
             double dTurnSide = CellToDouble(sheet.GetRow(31).GetCell(7)); // H32
-            double dUpLineLen = CellToDouble(sheet.GetRow(32).GetCell(7)); // H33
-            double dTransY2 = CellToDouble(sheet.GetRow(33).GetCell(7)); // H34
-            double dTransZ = CellToDouble(sheet.GetRow(34).GetCell(7)); // H35
-            double dTowLineLen = CellToDouble(sheet.GetRow(35).GetCell(7)); // H36
-            double dUpPlatformLen = CellToDouble(sheet.GetRow(36).GetCell(7)); // H37
+            double dStairWidth = CellToDouble(sheet.GetRow(32).GetCell(7)); // H33
+            double dStairLen = CellToDouble(sheet.GetRow(33).GetCell(7)); // H34
+            double dStairHeight = CellToDouble(sheet.GetRow(34).GetCell(7)); // H35
+            double dStepNum = CellToDouble(sheet.GetRow(35).GetCell(7)); // H36
+            double dBanThick = CellToDouble(sheet.GetRow(36).GetCell(7)); // H37
             double dUpPlatformWidth = CellToDouble(sheet.GetRow(37).GetCell(7)); // H38
             double dUpPlatformTurnLen = CellToDouble(sheet.GetRow(38).GetCell(7)); // H39
-            double dDownStartPos = CellToDouble(sheet.GetRow(40).GetCell(7)); // H41
-            double dDownTransY = CellToDouble(sheet.GetRow(41).GetCell(7)); // H42
-            double dDownTransY2 = CellToDouble(sheet.GetRow(43).GetCell(7)); // H44
-            double dDownPlatformTransX = CellToDouble(sheet.GetRow(44).GetCell(7)); // H45
+            double dLiangWidth = CellToDouble(sheet.GetRow(40).GetCell(7)); // H41
+            double dLiangHeight = CellToDouble(sheet.GetRow(41).GetCell(7)); // H42
+            double dPlatformLen = CellToDouble(sheet.GetRow(43).GetCell(7)); // H44
+            double dPlatformThick = CellToDouble(sheet.GetRow(44).GetCell(7)); // H45
             double dDownPlatformTransZ = CellToDouble(sheet.GetRow(45).GetCell(7)); // H46
             double dDownPlatformLenWidth = CellToDouble(sheet.GetRow(47).GetCell(7)); // H48
             double dDownTransX = CellToDouble(sheet.GetRow(48).GetCell(7)); // H49
@@ -3193,21 +3193,9 @@ namespace IE_WPF_WinForms
             double dDownUpTransY2 = CellToDouble(sheet.GetRow(53).GetCell(7)); // H54
             double dDownUpTransZ = CellToDouble(sheet.GetRow(54).GetCell(7)); // H55
 
-            // The cells are renamed below by how they are used. H33 is the flight width, H34 the
-            // horizontal run, H35 the rise, H36 the step count and H37 the slab thickness. H41 and
-            // H42 are the beam width and depth, H44 the landing length and H45 its thickness. H54
-            // and H55 are compared with the start point to choose directions.
-            double dStairWidth = dUpLineLen;
-            double dStairLen = dTransY2;
-            double dStairHeight = dTransZ;
             // The step count is H36 truncated to an integer, so 10.9 gives 10 steps.
-            int iStepNum = (int)dTowLineLen;
-            double dBanThick = dUpPlatformLen;
-            double dLiangWidth = dDownStartPos;
-            double dLiangHeight = dDownTransY;
+            int iStepNum = (int)dStepNum;
             double dVecLen3 = dStairWidth * 2 + 100;
-            double dPlatformLen = dDownTransY2;
-            double dPlatformThick = dDownPlatformTransX;
             double dVecLen2 = dStairWidth * 2 + 100;
             // A rise of 1500 over 10 steps gives 150 per step, and a run of 2800 gives 280 per
             // tread.
@@ -3741,7 +3729,7 @@ namespace IE_WPF_WinForms
         /// </summary>
         private void SchSim()
         {
-            foreach (CDMCompoment itemCom in m_listCMDCom)
+            foreach (CDMCompoment itemCom in m_listCDMCom)
             {
                 this.Dispatcher.Invoke(() =>
                 {

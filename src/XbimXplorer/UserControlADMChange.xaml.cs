@@ -1037,9 +1037,9 @@ namespace XbimXplorer
             {
                 if (bXls)
                 {
-                    NPOI.HSSF.UserModel.HSSFWorkbook xssfworkbook = new NPOI.HSSF.UserModel.HSSFWorkbook(fs);
-                    int index = xssfworkbook.ActiveSheetIndex;
-                    sheet = xssfworkbook.GetSheetAt(index);
+                    NPOI.HSSF.UserModel.HSSFWorkbook hssfworkbook = new NPOI.HSSF.UserModel.HSSFWorkbook(fs);
+                    int index = hssfworkbook.ActiveSheetIndex;
+                    sheet = hssfworkbook.GetSheetAt(index);
                 }
                 else
                 {
@@ -1076,9 +1076,9 @@ namespace XbimXplorer
             {
                 if (bXls)
                 {
-                    NPOI.HSSF.UserModel.HSSFWorkbook xssfworkbook = new NPOI.HSSF.UserModel.HSSFWorkbook(fs);
-                    int index = xssfworkbook.ActiveSheetIndex;
-                    sheet = xssfworkbook.GetSheetAt(index);
+                    NPOI.HSSF.UserModel.HSSFWorkbook hssfworkbook = new NPOI.HSSF.UserModel.HSSFWorkbook(fs);
+                    int index = hssfworkbook.ActiveSheetIndex;
+                    sheet = hssfworkbook.GetSheetAt(index);
                 }
                 else
                 {
@@ -1167,9 +1167,9 @@ namespace XbimXplorer
             {
                 if (bXls)
                 {
-                    NPOI.HSSF.UserModel.HSSFWorkbook xssfworkbook = new NPOI.HSSF.UserModel.HSSFWorkbook(fs);
-                    int index = xssfworkbook.ActiveSheetIndex;
-                    sheet = xssfworkbook.GetSheetAt(index);
+                    NPOI.HSSF.UserModel.HSSFWorkbook hssfworkbook = new NPOI.HSSF.UserModel.HSSFWorkbook(fs);
+                    int index = hssfworkbook.ActiveSheetIndex;
+                    sheet = hssfworkbook.GetSheetAt(index);
                 }
                 else
                 {
@@ -1307,11 +1307,11 @@ namespace XbimXplorer
             {
                 if (bXls)
                 {
-                    NPOI.HSSF.UserModel.HSSFWorkbook xssfworkbook = new NPOI.HSSF.UserModel.HSSFWorkbook(fs);
+                    NPOI.HSSF.UserModel.HSSFWorkbook hssfworkbook = new NPOI.HSSF.UserModel.HSSFWorkbook(fs);
                     // Slabs always read the first sheet, while the other components read the
                     // active sheet.
                     int index = 0;      //力学模型那一页,
-                    sheet = xssfworkbook.GetSheetAt(index);
+                    sheet = hssfworkbook.GetSheetAt(index);
                 }
                 else
                 {
@@ -1346,9 +1346,9 @@ namespace XbimXplorer
             {
                 if (bXls)
                 {
-                    NPOI.HSSF.UserModel.HSSFWorkbook xssfworkbook = new NPOI.HSSF.UserModel.HSSFWorkbook(fs);
+                    NPOI.HSSF.UserModel.HSSFWorkbook hssfworkbook = new NPOI.HSSF.UserModel.HSSFWorkbook(fs);
                     int index = 0;      //力学模型那一页,
-                    sheet = xssfworkbook.GetSheetAt(index);
+                    sheet = hssfworkbook.GetSheetAt(index);
                 }
                 else
                 {
@@ -1424,9 +1424,9 @@ namespace XbimXplorer
             {
                 if (bXls)
                 {
-                    NPOI.HSSF.UserModel.HSSFWorkbook xssfworkbook = new NPOI.HSSF.UserModel.HSSFWorkbook(fs);
-                    int index = xssfworkbook.ActiveSheetIndex;
-                    sheet = xssfworkbook.GetSheetAt(index);
+                    NPOI.HSSF.UserModel.HSSFWorkbook hssfworkbook = new NPOI.HSSF.UserModel.HSSFWorkbook(fs);
+                    int index = hssfworkbook.ActiveSheetIndex;
+                    sheet = hssfworkbook.GetSheetAt(index);
                 }
                 else
                 {
@@ -1520,9 +1520,9 @@ namespace XbimXplorer
             {
                 if (bXls)
                 {
-                    NPOI.HSSF.UserModel.HSSFWorkbook xssfworkbook = new NPOI.HSSF.UserModel.HSSFWorkbook(fs);
-                    int index = xssfworkbook.ActiveSheetIndex;
-                    sheet = xssfworkbook.GetSheetAt(index);
+                    NPOI.HSSF.UserModel.HSSFWorkbook hssfworkbook = new NPOI.HSSF.UserModel.HSSFWorkbook(fs);
+                    int index = hssfworkbook.ActiveSheetIndex;
+                    sheet = hssfworkbook.GetSheetAt(index);
                 }
                 else
                 {
@@ -1624,9 +1624,9 @@ namespace XbimXplorer
             {
                 if (bXls)
                 {
-                    NPOI.HSSF.UserModel.HSSFWorkbook xssfworkbook = new NPOI.HSSF.UserModel.HSSFWorkbook(fs);
-                    int index = xssfworkbook.ActiveSheetIndex;
-                    sheet = xssfworkbook.GetSheetAt(index);
+                    NPOI.HSSF.UserModel.HSSFWorkbook hssfworkbook = new NPOI.HSSF.UserModel.HSSFWorkbook(fs);
+                    int index = hssfworkbook.ActiveSheetIndex;
+                    sheet = hssfworkbook.GetSheetAt(index);
                 }
                 else
                 {
