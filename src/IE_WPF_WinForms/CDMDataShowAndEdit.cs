@@ -429,7 +429,6 @@ namespace IE_WPF_WinForms
         /// </summary>
         public static bool UpdateExcelByData(string sPath, List<CDMData> listCDMData)
         {
-            var target = sPath;
             bool bIsXLS = true;
 
             if (sPath.Contains(".xlsx"))
@@ -439,7 +438,7 @@ namespace IE_WPF_WinForms
             HSSFWorkbook hssfworkbook = null;
             XSSFWorkbook xssfWorkbook = null;
             ISheet sheet = null;
-            using (FileStream sfile = File.Open(target, FileMode.Open, FileAccess.Read, FileShare.ReadWrite))
+            using (FileStream sfile = File.Open(sPath, FileMode.Open, FileAccess.Read, FileShare.ReadWrite))
             {
                 if (bIsXLS)
                 {
@@ -467,7 +466,7 @@ namespace IE_WPF_WinForms
             }
             // Rewrites the whole file from the in-memory workbook. Other sheets and cells are kept
             // as they were loaded.
-            using (FileStream sfile = File.Open(target, FileMode.Create, FileAccess.ReadWrite))
+            using (FileStream sfile = File.Open(sPath, FileMode.Create, FileAccess.ReadWrite))
             {
                 if (bIsXLS)
                 {
@@ -670,11 +669,10 @@ namespace IE_WPF_WinForms
                 return cDMDatas;
             }
             CDMDataLiangGJ cDMDataKJL_GJ = new CDMDataLiangGJ();
-            double d_KJL_GJ_DIM = d_KJL_Dim;
             typeCode = "箍筋";
             cDMDataKJL_GJ.TypeCode = typeCode;
             cDMDataKJL_GJ.Level = sZdGJ;
-            cDMDataKJL_GJ.Diameter = d_KJL_GJ_DIM.ToString();
+            cDMDataKJL_GJ.Diameter = d_KJL_Dim.ToString();
 
             double dRet = 0.0;
             // Takes the larger of 2 × height and 500 mm as the length of each end zone. When
@@ -723,7 +721,7 @@ namespace IE_WPF_WinForms
             double d_KJL_Tab = dRet * iNum;
             // d² × 0.00617 is kg per metre for a round bar of diameter d mm. For d = 8 that is
             // 0.395 kg/m, multiplied by the total metres.
-            double d_KJL_Weight = d_KJL_GJ_DIM * d_KJL_GJ_DIM * 0.00617 * d_KJL_Tab;
+            double d_KJL_Weight = d_KJL_Dim * d_KJL_Dim * 0.00617 * d_KJL_Tab;
             cDMDataKJL_GJ.Length = dRet.ToString("f3");
             cDMDataKJL_GJ.AllLength = d_KJL_Tab.ToString("f3");
             cDMDataKJL_GJ.AllWeight = d_KJL_Weight.ToString("f3");
@@ -768,11 +766,11 @@ namespace IE_WPF_WinForms
             }
             else if (d_LWC_Dim > d49H && d_LWC_Dim <= d50H)
             {
-                d_Len = d49H - d17H + 15.0 * dDim + (d30H - d26H) + 40.0 * dDim;
+                d_Len = d49H - d17H + 15.0 * dDim + (d30H - d26H) + d_LWC_Dim;
             }
             else if (d_LWC_Dim <= d49H && d_LWC_Dim > d50H)
             {
-                d_Len = 40.0 * dDim + (d30H - d26H) + (d50H - d17H) + 15.0 * dDim;
+                d_Len = d_LWC_Dim + (d30H - d26H) + (d50H - d17H) + 15.0 * dDim;
             }
             else if (d_LWC_Dim > d49H && d_LWC_Dim > d50H)
             {

@@ -33,10 +33,7 @@ namespace IE_WPF_WinForms
                     XSSFWorkbook workbook = new XSSFWorkbook(stream);//NPOI2008 XSSFWorkbook  2003 HSSFWorkbook
 
                     ISheet sheet = workbook.GetSheetAt(0);
-                    int rowBegin = sheet.FirstRowNum;
-                    int rowEnd = sheet.LastRowNum;
                     int cols = sheet.GetRow(0).LastCellNum;
-                    int rows = sheet.LastRowNum;
 
                     // Reads cell B2 only. Nothing is kept; the result tells whether the read
                     // succeeded.
@@ -63,21 +60,17 @@ namespace IE_WPF_WinForms
             {
                 // A bundled template in the startup folder is copied over the target, overwriting
                 // any existing file. The copied workbook is then edited.
-                string sourceDirectory = (Application.StartupPath + "\\图形引擎配图\\ZhCDM1.xlsx");
-                string target = sCDMExcel;
-                System.IO.File.Copy(sourceDirectory, target, true);
+                string sTemplatePath = Application.StartupPath + "\\图形引擎配图\\ZhCDM1.xlsx";
+                System.IO.File.Copy(sTemplatePath, sCDMExcel, true);
 
                 IWorkbook wk = null;
-                using (FileStream stream = new FileStream(target, FileMode.Open, FileAccess.ReadWrite))
+                using (FileStream stream = new FileStream(sCDMExcel, FileMode.Open, FileAccess.ReadWrite))
                 {
 
                     wk = new XSSFWorkbook(stream);//NPOI2008 XSSFWorkbook  2003 HSSFWorkbook
 
                     ISheet sheet = wk.GetSheetAt(0);
-                    int rowBegin = sheet.FirstRowNum;
-                    int rowEnd = sheet.LastRowNum;
                     int cols = sheet.GetRow(0).LastCellNum;
-                    int rows = sheet.LastRowNum;
 
                     ICell cell11 = sheet.GetRow(1).GetCell(1);
                     // Clears cell B2 of the first sheet. Row 2 must exist in the template, and so
@@ -88,7 +81,7 @@ namespace IE_WPF_WinForms
 
                 // The read stream is closed before this reopen. FileMode.Create truncates the
                 // file, and the workbook is already fully in memory.
-                using (FileStream sfile = File.Open(target, FileMode.Create, FileAccess.ReadWrite))
+                using (FileStream sfile = File.Open(sCDMExcel, FileMode.Create, FileAccess.ReadWrite))
                 {
                     wk.Write(sfile);
                 }

@@ -1148,8 +1148,7 @@ namespace IE_WPF_WinForms
                     this.tb.Dispatcher.Invoke(() => this.tb.Text = i.ToString() + "%");
                     System.Threading.Thread.Sleep(200);
 
-                    int iTemp = i;
-                    i = iTemp + 1;
+                    i++;
                 }
             });
             t.Start();
@@ -1318,13 +1317,10 @@ namespace IE_WPF_WinForms
                     //数据  
                     System.Collections.IEnumerator rows = sheet.GetRowEnumerator();
 
-                    int nTemp = 0;
                     // Only rows that exist in the file are enumerated. Blank sheet rows leave no
                     // gap, so table row n need not be sheet row n + 1.
                     while (rows.MoveNext())
                     {
-                        nTemp++;
-
                         NPOI.XSSF.UserModel.XSSFRow row = (NPOI.XSSF.UserModel.XSSFRow)rows.Current;
                         DataRow dr = dt.NewRow();
                         // Cells beyond the row's last cell stay DBNull.
@@ -1661,7 +1657,7 @@ namespace IE_WPF_WinForms
                 // files opened. ProgressBegin waits for the UI thread while lockThis is held. The
                 // UI thread must therefore never block on lockThis during an import, or both sides
                 // wait for each other.
-                ProgressBegin(int.Parse(m_listCDMCom.Count.ToString()), "读取EXCEL文件", "文件");
+                ProgressBegin(m_listCDMCom.Count, "读取EXCEL文件", "文件");
 
             }
 
@@ -1884,16 +1880,12 @@ namespace IE_WPF_WinForms
             if (arrString[0] == "X" || arrString[0] == "x")
             {
                 sLiangType = "X";
-                double dSmallX1 = CellToDouble(sheet.GetRow(29).GetCell(7)); // H30
-                double dSmallY1 = CellToDouble(sheet.GetRow(25).GetCell(7)); // H26
                 dBigX = CellToDouble(sheet.GetRow(29).GetCell(7)); // H30
                 dBigY = dSmallY + dLenX;
             }
             else
             {
                 sLiangType = "Y";
-                double dSmallX1 = CellToDouble(sheet.GetRow(30).GetCell(7)); // H31
-                double dSmallY1 = CellToDouble(sheet.GetRow(26).GetCell(7)); // H27
                 dBigX = dSmallX + dLenX;
                 dBigY = CellToDouble(sheet.GetRow(30).GetCell(7)); // H31
             }
@@ -1902,17 +1894,17 @@ namespace IE_WPF_WinForms
             OffsetData(ref dSmallX, ref dSmallY);
             OffsetData(ref dBigX, ref dBigY);
 
-            string sTemp = sDirType.Substring(2);
+            string sLiangCode = sDirType.Substring(2);
 
-            int iCount = sTemp.Count();
+            int iCount = sLiangCode.Count();
             int iIndex = iCount - 1;
 
             for (int i = 0; i < iCount; i++)
             {
                 iIndex = iCount - 1 - i;
-                if (sTemp[iIndex] < '0' || sTemp[iIndex] > '9') break;
+                if (sLiangCode[iIndex] < '0' || sLiangCode[iIndex] > '9') break;
             }
-            string sFrontString = sTemp.Substring(0, iIndex + 1);
+            string sFrontString = sLiangCode.Substring(0, iIndex + 1);
 
             cdmCom.m_strNumber = sName;
             CDMPt3D[] arrCDMPt3d = new CDMPt3D[4];
@@ -2022,7 +2014,6 @@ namespace IE_WPF_WinForms
             }
             cdmCom.m_strNumber = sName;
             cdmCom.m_arrPt3D = listPt3d.ToArray();
-            cdmCom.m_strNumber = sName;
             cdmCom.m_dHeight = dHeight;
             MyColor myColor = new MyColor();
             myColor.m_dRed = 248;
@@ -3076,16 +3067,15 @@ namespace IE_WPF_WinForms
                 {
                     // Coordinates are parsed as integers, so "1500.5" does not parse and becomes
                     // 0.
-                    int dX = StrToInt(arrP[0]);
-                    int dY = StrToInt(arrP[1]);
-                    CDMPt3D pt3d = new CDMPt3D(dX, dY, dBotZ - dHeight);
+                    int iX = StrToInt(arrP[0]);
+                    int iY = StrToInt(arrP[1]);
+                    CDMPt3D pt3d = new CDMPt3D(iX, iY, dBotZ - dHeight);
                     listPt3d.Add(pt3d);
                 }
             }
 
             cdmCom.m_dHeight = dHeight;
 
-            CDMPt3D ptMin = new CDMPt3D(dMinX, dMinY, dBotZ - dHeight);
             cdmCom.m_arrPt3D = listPt3d.ToArray();
 
             string str = CellToString(sheet.GetRow(233).GetCell(7)); // H234
@@ -3774,7 +3764,6 @@ namespace IE_WPF_WinForms
                     {
                         return;
                     }
-                    string[] arrStr = sTime.Split('-');
                     string sTimeNew = GetShowTimeFromStr(sTime);
                     textBlockSchSimTime.Text = sTimeNew;
 
@@ -4040,8 +4029,7 @@ namespace IE_WPF_WinForms
         }
         private void ModelOpacity_ValueChanged(object sender, RoutedPropertyChangedEventArgs<double> e)
         {
-            double dTemp = e.NewValue;
-            SetAllDataTransparency((int)dTemp);
+            SetAllDataTransparency((int)e.NewValue);
         }
         int m_iTransparency;
         /// <summary>
@@ -4325,7 +4313,6 @@ namespace IE_WPF_WinForms
             {
                 return;
             }
-            int iGJType = m_hashSetShowGJType.Count;
             HashSet<int> setFloor = new HashSet<int>();
             GetFloorAndType(ref setFloor);
             List<GjType> listGjType;

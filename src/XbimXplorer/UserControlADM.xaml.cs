@@ -835,40 +835,40 @@ namespace XbimXplorer
             }
 
             //读取比较工程量：
-            string sXXXX = sheet.GetRow(7).GetCell(7).StringCellValue;
-            string[] sPrefix = sXXXX.Split('-');
+            string sDirType = sheet.GetRow(7).GetCell(7).StringCellValue;
+            string[] sPrefix = sDirType.Split('-');
             if (sPrefix.Count() < 2)
             {
                 System.Windows.Forms.MessageBox.Show("发生错误！" + sPath, "错误");
                 return 0;
             }
 
-            double dBolckSectionLenth = 0;//分块段长度
+            double dBlockSectionLength = 0;//分块段长度
 
             double dBlockLength = CellToDouble(sheet.GetRow(32).GetCell(7));
             double dBlockGaoDu = CellToDouble(sheet.GetRow(33).GetCell(7));
             if (sPrefix[0] == "X" || sPrefix[0] == "x")//x-e.g科目楼项目地下室底板,方便编写不同构件的代码
             {
-                dBolckSectionLenth = CellToDouble(sheet.GetRow(29).GetCell(7)) - CellToDouble(sheet.GetRow(25).GetCell(7));
+                dBlockSectionLength = CellToDouble(sheet.GetRow(29).GetCell(7)) - CellToDouble(sheet.GetRow(25).GetCell(7));
             }
             else
             {
-                dBolckSectionLenth = CellToDouble(sheet.GetRow(30).GetCell(7)) - CellToDouble(sheet.GetRow(26).GetCell(7));
+                dBlockSectionLength = CellToDouble(sheet.GetRow(30).GetCell(7)) - CellToDouble(sheet.GetRow(26).GetCell(7));
             }
             // Substring(2) drops a one-character prefix and its dash, for example "K-KL12" gives
             // "KL12".
-            string sXXSubStr = sXXXX.Substring(2);
+            string sLiangCode = sDirType.Substring(2);
 
 
             //提取类型
-            int iLen = sXXSubStr.Count();
+            int iLen = sLiangCode.Count();
             int iIndex = iLen - 1;
             // Trailing digits are stripped to get the type. "KL12" gives "KL". An empty string
             // gives "". If every character is a digit, the first digit is kept.
             for (int i = 0; i < iLen; i++)
             {
                 iIndex = iLen - 1 - i;
-                if (sXXSubStr[iIndex] >= '0' && sXXSubStr[iIndex] <= '9')
+                if (sLiangCode[iIndex] >= '0' && sLiangCode[iIndex] <= '9')
                 {
                     //to do nothing for
                 }
@@ -878,7 +878,7 @@ namespace XbimXplorer
                     break;
                 }
             }
-            sType = sXXSubStr.Substring(0, iIndex + 1);
+            sType = sLiangCode.Substring(0, iIndex + 1);
 
             //计算支模板面积，仅仅针对加腋而言，算出来的结果了加腋尖端的模板面积没有算进来可以忽略
             string[] hcdmclasses = Path.GetFileNameWithoutExtension(sPath).Split('-');
@@ -893,7 +893,7 @@ namespace XbimXplorer
                 {
                     dBanH = m_mapBanHeight[iChengdiFloor];
                 }
-                dMBL = ((Math.Abs(dBolckSectionLenth * (dBlockGaoDu - dBanH))) * 2 + Math.Abs(dBolckSectionLenth * dBlockLength)) / 1000 / 1000;
+                dMBL = ((Math.Abs(dBlockSectionLength * (dBlockGaoDu - dBanH))) * 2 + Math.Abs(dBlockSectionLength * dBlockLength)) / 1000 / 1000;
             }
             else
             {
@@ -901,7 +901,7 @@ namespace XbimXplorer
             }
 
             //返回体积
-            return Math.Abs(dBolckSectionLenth / 1000 * dBlockLength / 1000 * dBlockGaoDu / 1000);
+            return Math.Abs(dBlockSectionLength / 1000 * dBlockLength / 1000 * dBlockGaoDu / 1000);
         }
 
         /// <summary>
@@ -1225,16 +1225,16 @@ namespace XbimXplorer
 
             //读取比较工程量： A+ B - T*挖1填0-L*挖2填0  + T*上不同 + L*胖瘦不同
 
-            string sType0000 = CellToString(sheet.GetRow(29).GetCell(7));
-            string[] sPrefix = sType0000.Split('-');
+            string sQiangType = CellToString(sheet.GetRow(29).GetCell(7));
+            string[] sPrefix = sQiangType.Split('-');
             if (sPrefix.Count() < 1)
             {
-                System.Windows.Forms.MessageBox.Show("发生错误！" + sPath + "\nType:" + sType0000, "错误");
+                System.Windows.Forms.MessageBox.Show("发生错误！" + sPath + "\nType:" + sQiangType, "错误");
                 return 0;
             }
 
-            string sBlocikSecondType = sPrefix[0];
-            int iType = StrToInt(sBlocikSecondType);
+            string sBlockSecondType = sPrefix[0];
+            int iType = StrToInt(sBlockSecondType);
 
             if (iType == 1)
             {
@@ -1341,16 +1341,16 @@ namespace XbimXplorer
 
             //读取比较工程量： A+ B - T*挖1填0-L*挖2填0  + T*上不同 + L*胖瘦不同
 
-            string sType0000 = CellToString(sheet.GetRow(29).GetCell(7));
-            string[] sPrefix = sType0000.Split('-');
+            string sQiangType = CellToString(sheet.GetRow(29).GetCell(7));
+            string[] sPrefix = sQiangType.Split('-');
             if (sPrefix.Count() < 1)
             {
-                System.Windows.Forms.MessageBox.Show("发生错误！" + sPath + "\nType:" + sType0000, "错误");
+                System.Windows.Forms.MessageBox.Show("发生错误！" + sPath + "\nType:" + sQiangType, "错误");
                 return 0;
             }
 
-            string sBlocikSecondType = sPrefix[0];
-            int iType = StrToInt(sBlocikSecondType);
+            string sBlockSecondType = sPrefix[0];
+            int iType = StrToInt(sBlockSecondType);
 
             if (iType == 1)
             {
