@@ -263,7 +263,7 @@ namespace IE_WPF_WinForms
             return true;
         }
         /// <summary>
-        /// Returns false when a bottom area is effectively zero, so the ratio cannot be formed;
+        /// Returns false when a top area is effectively zero, so the ratio cannot be formed;
         /// otherwise returns true with bValid telling pass or fail and sValue holding the failing
         /// ratio to three decimals.
         /// </summary>
@@ -311,43 +311,43 @@ namespace IE_WPF_WinForms
             {
                 dLimiting = 0.3;
             }
-            double dInnerR1 = CellToDouble(sheetOne.GetRow(64).GetCell(7)); ;
-            double dOuterR1 = CellToDouble(sheetOne.GetRow(65).GetCell(7));
-            double dLayerInner1 = CellToDouble(sheetOne.GetRow(66).GetCell(7));
-            double dLayerOuter1 = CellToDouble(sheetOne.GetRow(67).GetCell(7));
-            double dLayerNumber1 = CellToDouble(sheetOne.GetRow(68).GetCell(7));
-            double dInnerR2 = CellToDouble(sheetOne.GetRow(70).GetCell(7));
-            double dOuterR2 = CellToDouble(sheetOne.GetRow(71).GetCell(7));
-            double dLayerInner2 = CellToDouble(sheetOne.GetRow(72).GetCell(7));
-            double dLayerOuter2 = CellToDouble(sheetOne.GetRow(73).GetCell(7));
-            double dLayerNumber2 = CellToDouble(sheetOne.GetRow(74).GetCell(7));
+            double dTopCornerDim1 = CellToDouble(sheetOne.GetRow(64).GetCell(7));
+            double dTopMiddleNumber1 = CellToDouble(sheetOne.GetRow(65).GetCell(7));
+            double dTopMiddleDim1 = CellToDouble(sheetOne.GetRow(66).GetCell(7));
+            double dTopLowerNumber1 = CellToDouble(sheetOne.GetRow(67).GetCell(7));
+            double dTopLowerDim1 = CellToDouble(sheetOne.GetRow(68).GetCell(7));
+            double dBottomCornerDim1 = CellToDouble(sheetOne.GetRow(70).GetCell(7));
+            double dBottomMiddleNumber1 = CellToDouble(sheetOne.GetRow(71).GetCell(7));
+            double dBottomMiddleDim1 = CellToDouble(sheetOne.GetRow(72).GetCell(7));
+            double dBottomUpperNumber1 = CellToDouble(sheetOne.GetRow(73).GetCell(7));
+            double dBottomUpperDim1 = CellToDouble(sheetOne.GetRow(74).GetCell(7));
 
-            double dTopInnerR1 = CellToDouble(sheetOne.GetRow(91).GetCell(7)); ;
-            double dTopOuterR1 = CellToDouble(sheetOne.GetRow(92).GetCell(7));
-            double dTopLayerInner1 = CellToDouble(sheetOne.GetRow(93).GetCell(7));
-            double dTopLayerOuter1 = CellToDouble(sheetOne.GetRow(94).GetCell(7));
-            double dTopLayerNumber1 = CellToDouble(sheetOne.GetRow(95).GetCell(7));
-            double dTopInnerR2 = CellToDouble(sheetOne.GetRow(97).GetCell(7));
-            double dTopOuterR2 = CellToDouble(sheetOne.GetRow(98).GetCell(7));
-            double dTopLayerInner2 = CellToDouble(sheetOne.GetRow(99).GetCell(7));
-            double dTopLayerOuter2 = CellToDouble(sheetOne.GetRow(100).GetCell(7));
-            double dTopLayerNumber2 = CellToDouble(sheetOne.GetRow(101).GetCell(7));
+            double dTopCornerDim2 = CellToDouble(sheetOne.GetRow(91).GetCell(7));
+            double dTopMiddleNumber2 = CellToDouble(sheetOne.GetRow(92).GetCell(7));
+            double dTopMiddleDim2 = CellToDouble(sheetOne.GetRow(93).GetCell(7));
+            double dTopLowerNumber2 = CellToDouble(sheetOne.GetRow(94).GetCell(7));
+            double dTopLowerDim2 = CellToDouble(sheetOne.GetRow(95).GetCell(7));
+            double dBottomCornerDim2 = CellToDouble(sheetOne.GetRow(97).GetCell(7));
+            double dBottomMiddleNumber2 = CellToDouble(sheetOne.GetRow(98).GetCell(7));
+            double dBottomMiddleDim2 = CellToDouble(sheetOne.GetRow(99).GetCell(7));
+            double dBottomUpperNumber2 = CellToDouble(sheetOne.GetRow(100).GetCell(7));
+            double dBottomUpperDim2 = CellToDouble(sheetOne.GetRow(101).GetCell(7));
 
             // Each term is bar count times a circle area from diameter d, pi*(d/2)^2; the first
             // term is a fixed two bars. Example: d = 20 gives 314.16 per bar, 628.3 for two.
-            double dAreaTop = Math.Pow(dInnerR2 * 0.5, 2) * System.Math.PI * 2 + Math.Pow(dLayerInner2 * 0.5, 2) * System.Math.PI * dOuterR2
-                + Math.Pow(dLayerNumber2 * 0.5, 2) * System.Math.PI * dLayerOuter2;
-            double dAreaBottom = Math.Pow(dInnerR1 * 0.5, 2) * System.Math.PI * 2 + Math.Pow(dLayerInner1 * 0.5, 2) * System.Math.PI * dOuterR1
-                + Math.Pow(dLayerNumber1 * 0.5, 2) * System.Math.PI * dLayerOuter1;
-            // Below 0.0001 the bottom area is treated as empty, which the caller reports as a
+            double dAreaBottom = Math.Pow(dBottomCornerDim1 * 0.5, 2) * System.Math.PI * 2 + Math.Pow(dBottomMiddleDim1 * 0.5, 2) * System.Math.PI * dBottomMiddleNumber1
+                + Math.Pow(dBottomUpperDim1 * 0.5, 2) * System.Math.PI * dBottomUpperNumber1;
+            double dAreaTop = Math.Pow(dTopCornerDim1 * 0.5, 2) * System.Math.PI * 2 + Math.Pow(dTopMiddleDim1 * 0.5, 2) * System.Math.PI * dTopMiddleNumber1
+                + Math.Pow(dTopLowerDim1 * 0.5, 2) * System.Math.PI * dTopLowerNumber1;
+            // Below 0.0001 the top area is treated as empty, which the caller reports as a
             // parse error rather than a failure.
-            if (dAreaBottom < 0.0001)
+            if (dAreaTop < 0.0001)
             {
                 return false;
             }
-            // Ratio is the second group's area over the first's; e.g. 0.4 against a first-grade
+            // Ratio is the bottom bars' area over the top bars'; e.g. 0.4 against a first-grade
             // limit of 0.5 fails and is shown as "0.400".
-            double dDrop = (dAreaTop) / (dAreaBottom);
+            double dDrop = (dAreaBottom) / (dAreaTop);
             if (dDrop < dLimiting)
             {
                 bValid = false;
@@ -357,15 +357,15 @@ namespace IE_WPF_WinForms
 
             // Second beam end uses 3.14 instead of Math.PI; since both areas share the factor, the
             // ratio is unaffected.
-            dAreaTop = Math.Pow(dTopInnerR2 * 0.5, 2) * 3.14 * 2 + Math.Pow(dTopLayerInner2 * 0.5, 2) * 3.14 * dTopOuterR2
-                + Math.Pow(dTopLayerNumber2 * 0.5, 2) * 3.14 * dTopLayerOuter2;
-            dAreaBottom = Math.Pow(dTopInnerR1 * 0.5, 2) * 3.14 * 2 + Math.Pow(dTopLayerInner1 * 0.5, 2) * 3.14 * dTopOuterR1
-                + Math.Pow(dTopLayerNumber1 * 0.5, 2) * 3.14 * dTopLayerOuter1;
-            if (dAreaBottom < 0.0001)
+            dAreaBottom = Math.Pow(dBottomCornerDim2 * 0.5, 2) * 3.14 * 2 + Math.Pow(dBottomMiddleDim2 * 0.5, 2) * 3.14 * dBottomMiddleNumber2
+                + Math.Pow(dBottomUpperDim2 * 0.5, 2) * 3.14 * dBottomUpperNumber2;
+            dAreaTop = Math.Pow(dTopCornerDim2 * 0.5, 2) * 3.14 * 2 + Math.Pow(dTopMiddleDim2 * 0.5, 2) * 3.14 * dTopMiddleNumber2
+                + Math.Pow(dTopLowerDim2 * 0.5, 2) * 3.14 * dTopLowerNumber2;
+            if (dAreaTop < 0.0001)
             {
                 return false;
             }
-            dDrop = (dAreaTop) / (dAreaBottom);
+            dDrop = (dAreaBottom) / (dAreaTop);
             if (dDrop < dLimiting)
             {
                 bValid = false;

@@ -595,9 +595,9 @@ namespace XbimXplorer
                 }
                 else
                 {
-                    NPOI.XSSF.UserModel.XSSFWorkbook excelHssfwk1 = new NPOI.XSSF.UserModel.XSSFWorkbook(fileStream);
-                    int sheetIndex = excelHssfwk1.ActiveSheetIndex;
-                    sheet = excelHssfwk1.GetSheetAt(sheetIndex);
+                    NPOI.XSSF.UserModel.XSSFWorkbook excelXssfwk = new NPOI.XSSF.UserModel.XSSFWorkbook(fileStream);
+                    int sheetIndex = excelXssfwk.ActiveSheetIndex;
+                    sheet = excelXssfwk.GetSheetAt(sheetIndex);
                 }
                 fileStream.Close();
             }
@@ -630,9 +630,9 @@ namespace XbimXplorer
                 }
                 else
                 {
-                    NPOI.XSSF.UserModel.XSSFWorkbook excelHssfwk1 = new NPOI.XSSF.UserModel.XSSFWorkbook(fileStream);
-                    int sheetIndex = excelHssfwk1.ActiveSheetIndex;
-                    sheet = excelHssfwk1.GetSheetAt(sheetIndex);
+                    NPOI.XSSF.UserModel.XSSFWorkbook excelXssfwk = new NPOI.XSSF.UserModel.XSSFWorkbook(fileStream);
+                    int sheetIndex = excelXssfwk.ActiveSheetIndex;
+                    sheet = excelXssfwk.GetSheetAt(sheetIndex);
                 }
                 fileStream.Close();
             }
@@ -797,9 +797,9 @@ namespace XbimXplorer
                 }
                 else
                 {
-                    NPOI.XSSF.UserModel.XSSFWorkbook excelHssfwk1 = new NPOI.XSSF.UserModel.XSSFWorkbook(fileStream);
+                    NPOI.XSSF.UserModel.XSSFWorkbook excelXssfwk = new NPOI.XSSF.UserModel.XSSFWorkbook(fileStream);
                     int sheetIndex = 0;
-                    sheet = excelHssfwk1.GetSheetAt(sheetIndex);
+                    sheet = excelXssfwk.GetSheetAt(sheetIndex);
                 }
                 fileStream.Close();
             }
@@ -835,9 +835,9 @@ namespace XbimXplorer
                 }
                 else
                 {
-                    NPOI.XSSF.UserModel.XSSFWorkbook excelHssfwk1 = new NPOI.XSSF.UserModel.XSSFWorkbook(fileStream);
-                    int sheetIndex = excelHssfwk1.ActiveSheetIndex;
-                    sheet = excelHssfwk1.GetSheetAt(sheetIndex);
+                    NPOI.XSSF.UserModel.XSSFWorkbook excelXssfwk = new NPOI.XSSF.UserModel.XSSFWorkbook(fileStream);
+                    int sheetIndex = excelXssfwk.ActiveSheetIndex;
+                    sheet = excelXssfwk.GetSheetAt(sheetIndex);
                 }
                 fileStream.Close();
             }
@@ -1033,9 +1033,9 @@ namespace XbimXplorer
                 }
                 else
                 {
-                    NPOI.XSSF.UserModel.XSSFWorkbook excelHssfwk1 = new NPOI.XSSF.UserModel.XSSFWorkbook(fileStream);
-                    int sheetIndex = excelHssfwk1.ActiveSheetIndex;
-                    sheet = excelHssfwk1.GetSheetAt(sheetIndex);
+                    NPOI.XSSF.UserModel.XSSFWorkbook excelXssfwk = new NPOI.XSSF.UserModel.XSSFWorkbook(fileStream);
+                    int sheetIndex = excelXssfwk.ActiveSheetIndex;
+                    sheet = excelXssfwk.GetSheetAt(sheetIndex);
                 }
                 fileStream.Close();
             }
