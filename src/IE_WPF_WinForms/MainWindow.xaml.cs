@@ -2280,9 +2280,9 @@ namespace IE_WPF_WinForms
                 }
                 arrArrData[jTemp] = new CDMPt3D[iCount2];
                 int iTemp = 0;
-                foreach (CDMPt3D pt3dTate in listPt3d)
+                foreach (CDMPt3D pt3d in listPt3d)
                 {
-                    arrArrData[jTemp][iTemp] = pt3dTate;
+                    arrArrData[jTemp][iTemp] = pt3d;
                     iTemp++;
                 }
                 jTemp++;

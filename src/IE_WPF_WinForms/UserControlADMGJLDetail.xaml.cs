@@ -80,7 +80,6 @@ namespace IE_WPF_WinForms
 
                     // TypeData is the first member added to every row, so it gives the row's
                     // storey and grade key.
-                    string strRowKey = itemDatas.First().Key;
                     string strRowValue = itemDatas.First().Value.ToString();
 
                     double nData = 0;

@@ -443,7 +443,6 @@ namespace XbimXplorer
                     {
                         continue;
                     }
-                    string HcdmclassKey = item.First().Key;
                     string sHcdmclass = item.First().Value.ToString();
                     double dValue = 0;
                     if (dicTypeToGCL.ContainsKey(sHcdmclass))
@@ -602,13 +601,13 @@ namespace XbimXplorer
                 fileStream.Close();
             }
 
-            double wall_height = CellToDouble(sheet.GetRow(17).GetCell(7));//高度  
+            double dHeight = CellToDouble(sheet.GetRow(17).GetCell(7));//高度  
             double sectionB = CellToDouble(sheet.GetRow(18).GetCell(7));
             double sectionH = CellToDouble(sheet.GetRow(19).GetCell(7));
             // Height, width and depth are in mm and are each divided by 1000 to get m³. For
             // example, 3000 · 500 · 500 gives 0.75.
-            double wall_thick = wall_height / 1000 * sectionB / 1000 * sectionH / 1000;
-            return wall_thick;
+            double dVolume = dHeight / 1000 * sectionB / 1000 * sectionH / 1000;
+            return dVolume;
         }
         double CountLiang(string sPath, ref string sType)
         {
@@ -644,7 +643,7 @@ namespace XbimXplorer
                 System.Windows.Forms.MessageBox.Show("发生错误！" + sPath, "错误");
                 return 0;
             }
-            double dHeight = 0;
+            double dSpan = 0;
 
             double sectionB = CellToDouble(sheet.GetRow(32).GetCell(7));//梁宽 
             double sectionH = CellToDouble(sheet.GetRow(33).GetCell(7));//梁高 
@@ -653,11 +652,11 @@ namespace XbimXplorer
             // other codes use rows 30 and 26.
             if (sTypeAllList[0] == "X" || sTypeAllList[0] == "x")
             {
-                dHeight = CellToDouble(sheet.GetRow(29).GetCell(7)) - CellToDouble(sheet.GetRow(25).GetCell(7));//跨度 
+                dSpan = CellToDouble(sheet.GetRow(29).GetCell(7)) - CellToDouble(sheet.GetRow(25).GetCell(7));//跨度 
             }
             else
             {
-                dHeight = CellToDouble(sheet.GetRow(30).GetCell(7)) - CellToDouble(sheet.GetRow(26).GetCell(7));//跨度                
+                dSpan = CellToDouble(sheet.GetRow(30).GetCell(7)) - CellToDouble(sheet.GetRow(26).GetCell(7));//跨度                
             }
             // Drops the first two characters of the sheet code, then trims trailing digits. For
             // example, "X-KL12" gives "KL12" and then "KL". A code of all digits after the prefix
@@ -678,7 +677,7 @@ namespace XbimXplorer
             // Volume is in m³ from millimetre inputs: 6000 · 300 · 600 mm gives 6 · 0.3 · 0.6 =
             // 1.08. Abs keeps the value positive when the end coordinate is smaller than the
             // start.
-            return Math.Abs(dHeight / 1000 * sectionB / 1000 * sectionH / 1000);
+            return Math.Abs(dSpan / 1000 * sectionB / 1000 * sectionH / 1000);
         }
         string CellToString(ICell cell)
         {
@@ -763,12 +762,12 @@ namespace XbimXplorer
         }
         int StrToInt(string strData)
         {
-            int dRet = 0;
-            if (!int.TryParse(strData, out dRet))
+            int iRet = 0;
+            if (!int.TryParse(strData, out iRet))
             {
-                dRet = 0;
+                iRet = 0;
             }
-            return dRet;
+            return iRet;
         }
         /// <summary>
         /// 读取xls，计算板钢筋量
@@ -1151,11 +1150,11 @@ namespace XbimXplorer
 
             getFileName(path, ref listStrPath, ref dicNameToPath);
             //获取该文件夹下的子文件夹
-            DirectoryInfo sTemp = new DirectoryInfo(path);
-            foreach (DirectoryInfo _Temp in sTemp.GetDirectories())
+            DirectoryInfo dirInfo = new DirectoryInfo(path);
+            foreach (DirectoryInfo subDirInfo in dirInfo.GetDirectories())
             {
                 //递归调用自己，以遍历子文件夹
-                getDirectory(_Temp.FullName, ref listStrPath, ref dicNameToPath);
+                getDirectory(subDirInfo.FullName, ref listStrPath, ref dicNameToPath);
             }
         }
         //遍历文件
@@ -1192,10 +1191,10 @@ namespace XbimXplorer
         {
             try
             {
-                UserControlADMGJLDetail cpF200 = new UserControlADMGJLDetail();
+                UserControlADMGJLDetail detailWindow = new UserControlADMGJLDetail();
                 // The detail window receives the same set and dictionary instances, not copies.
-                cpF200.SetData(m_setDia, m_dicLevelToDiaDetail);
-                cpF200.ShowDialog();
+                detailWindow.SetData(m_setDia, m_dicLevelToDiaDetail);
+                detailWindow.ShowDialog();
                 // The wall tab's grid is rebuilt with grade rows and diameter columns in place of
                 // the per-floor view. That view returns only after the next recount.
                 ShowTableDataDetail(ref this.dataGridQiang, ref m_itemsQiang, ref m_dicLevelToDiaDetail);
@@ -1242,7 +1241,6 @@ namespace XbimXplorer
                     {
                         continue;
                     }
-                    string HcdmclassKey = item.First().Key;
                     string sHcdmclass = item.First().Value.ToString();
                     double dValue = 0;
                     if (dicTypeToGCL.ContainsKey(sHcdmclass))
