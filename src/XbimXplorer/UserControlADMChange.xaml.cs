@@ -257,10 +257,10 @@ namespace XbimXplorer
                 return;
             }
 
-            List<string> sName = new List<string>() { };
+            List<string> listStrPath = new List<string>() { };
             m_dicNameToPath.Clear();
             //文件夹下所有excel获取
-            getDirectory(foldPath, ref sName, ref m_dicNameToPath);
+            getDirectory(foldPath, ref listStrPath, ref m_dicNameToPath);
             // The old-side snapshot must be taken before the second CountGCL call clears the
             // working dictionaries.
             CountGCL(true);
@@ -274,10 +274,10 @@ namespace XbimXplorer
                 System.Windows.Forms.MessageBox.Show("请选择CDM集路径", "提示");
                 return;
             }
-            sName.Clear();
+            listStrPath.Clear();
             m_dicNameToPath.Clear();
             //文件夹下所有excel获取
-            getDirectory(foldPath, ref sName, ref m_dicNameToPath);
+            getDirectory(foldPath, ref listStrPath, ref m_dicNameToPath);
             CountGCL(false);
             //计算新的文件改变数据
             CountCompare();
@@ -361,8 +361,6 @@ namespace XbimXplorer
             {
                 sChangeList = "完全一样";
             }
-            //进度条不显示
-            //进度条不显示
             //进度条不显示
             this.Dispatcher.Invoke(new System.Action(delegate
             {
@@ -466,12 +464,12 @@ namespace XbimXplorer
             double dZhuangAll = 0.0;
 
             //计算工程量
-            double dZhuDing1 = 0.0;
-            double dLiangDing1 = 0.0;
-            double dBanDing1 = 0.0;
-            double dQiangDing1 = 0.0;
-            double dLoutiDing1 = 0.0;
-            double dZhuangDing1 = 0.0;
+            double dZhuMBL = 0.0;
+            double dLiangMBL = 0.0;
+            double dBanMBL = 0.0;
+            double dQiangMBL = 0.0;
+            double dLoutiMBL = 0.0;
+            double dZhuangMBL = 0.0;
             foreach (StruEachGCL eachGCL in m_listStruEachGCL)
             {
                 //计算体积
@@ -493,7 +491,7 @@ namespace XbimXplorer
                     }
                     m_dicTypeToGCLZhu[sSubType][iFloor] += dGCL;
                     dZhuAll += dGCL;
-                    dZhuDing1 += dMBL;
+                    dZhuMBL += dMBL;
                 }
                 else if (sType == m_strTypeCodeLiang)
                 {
@@ -509,7 +507,7 @@ namespace XbimXplorer
                     }
                     m_dicTypeToGCLLiang[sSubType][iFloor] += dGCL;
                     dLiangAll += dGCL;
-                    dLiangDing1 += dMBL;
+                    dLiangMBL += dMBL;
                 }
                 else if (sType == m_strTypeCodeBan || sType == GlobalTools.m_strTypeCodeBanSpecial)
                 {
@@ -524,7 +522,7 @@ namespace XbimXplorer
                     }
                     m_dicTypeToGCLBan[sSubType][iFloor] += dGCL;
                     dBanAll += dGCL;
-                    dBanDing1 += dMBL;
+                    dBanMBL += dMBL;
                 }
                 else if (sType == m_strTypeCodeQiang || sType== GlobalTools.m_strTypeCodeQiangSpecial)
                 {
@@ -539,7 +537,7 @@ namespace XbimXplorer
                     }
                     m_dicTypeToGCLQiang[sSubType][iFloor] += dGCL;
                     dQiangAll += dGCL;
-                    dQiangDing1 += dMBL;
+                    dQiangMBL += dMBL;
                 }
                 else if (sType == m_strTypeCodeLouti)
                 {
@@ -554,7 +552,7 @@ namespace XbimXplorer
                     }
                     m_dicTypeToGCLLouti[sSubType][iFloor] += dGCL;
                     dLoutiAll += dGCL;
-                    dLoutiDing1 += dMBL;
+                    dLoutiMBL += dMBL;
                 }
                 else if (sType == m_strTypeCodeZhuang)
                 {
@@ -569,7 +567,7 @@ namespace XbimXplorer
                     }
                     m_dicTypeToGCLZhuang[sSubType][iFloor] += dGCL;
                     dZhuangAll += dGCL;
-                    dZhuangDing1 += dMBL;
+                    dZhuangMBL += dMBL;
                 }
             }                        
             //显示过相关的列表，必须显示在线程开启的地方，子线程无法获取控件的真实状态       
@@ -581,12 +579,12 @@ namespace XbimXplorer
                 m_dQiangAllOld = dQiangAll;
                 m_dLoutiAllOld = dLoutiAll;
                 m_dZhuangAllOld = dZhuangAll;
-                m_dZhuMBLOld = dZhuDing1;
-                m_dLiangMBLOld = dLiangDing1;
-                m_dBanMBLOld = dBanDing1;
-                m_dQiangMBLOld = dQiangDing1;
-                m_dLoutiMBLOld = dLoutiDing1;
-                m_dZhuangMBLOld = dZhuangDing1;
+                m_dZhuMBLOld = dZhuMBL;
+                m_dLiangMBLOld = dLiangMBL;
+                m_dBanMBLOld = dBanMBL;
+                m_dQiangMBLOld = dQiangMBL;
+                m_dLoutiMBLOld = dLoutiMBL;
+                m_dZhuangMBLOld = dZhuangMBL;
                 // The outer dictionary is copied, but the inner SortedDictionary objects are
                 // shared. This holds up because the next Clear replaces the outer working
                 // dictionaries rather than emptying the inner ones.
@@ -605,12 +603,12 @@ namespace XbimXplorer
                         tbLiangAllCount.Text = dLiangAll.ToString("f3");
                         tbLoutiAllCount.Text = dLoutiAll.ToString("f3");
                         tbZhuangAllCount.Text = dZhuangAll.ToString("f3");
-                        tbZhuMBLCount.Text = dZhuDing1.ToString("f3");
-                        tbBanMBLCount.Text = dBanDing1.ToString("f3");
-                        tbQiangMBLAllCount.Text = dQiangDing1.ToString("f3");
-                        tbLiangMBLAllCount.Text = dLiangDing1.ToString("f3");
-                        tbLoutiMBLAllCount.Text = dLoutiDing1.ToString("f3");
-                        tbZhuangMBLAllCount.Text = dZhuangDing1.ToString("f3");
+                        tbZhuMBLCount.Text = dZhuMBL.ToString("f3");
+                        tbBanMBLCount.Text = dBanMBL.ToString("f3");
+                        tbQiangMBLAllCount.Text = dQiangMBL.ToString("f3");
+                        tbLiangMBLAllCount.Text = dLiangMBL.ToString("f3");
+                        tbLoutiMBLAllCount.Text = dLoutiMBL.ToString("f3");
+                        tbZhuangMBLAllCount.Text = dZhuangMBL.ToString("f3");
                 }));
             }
             else
@@ -621,12 +619,12 @@ namespace XbimXplorer
                 m_dQiangAllNew = dQiangAll;
                 m_dLoutiAllNew = dLoutiAll;
                 m_dZhuangAllNew = dZhuangAll;
-                m_dZhuMBLNew = dZhuDing1;
-                m_dLiangMBLNew = dLiangDing1;
-                m_dBanMBLNew = dBanDing1;
-                m_dQiangMBLNew = dQiangDing1;
-                m_dLoutiMBLNew = dLoutiDing1;
-                m_dZhuangMBLNew = dZhuangDing1;
+                m_dZhuMBLNew = dZhuMBL;
+                m_dLiangMBLNew = dLiangMBL;
+                m_dBanMBLNew = dBanMBL;
+                m_dQiangMBLNew = dQiangMBL;
+                m_dLoutiMBLNew = dLoutiMBL;
+                m_dZhuangMBLNew = dZhuangMBL;
                 m_dicTypeToGCLZhuNew = new Dictionary<string, SortedDictionary<int, double>>(m_dicTypeToGCLZhu);
                 m_dicTypeToGCLLiangNew = new Dictionary<string, SortedDictionary<int, double>>(m_dicTypeToGCLLiang);
                 m_dicTypeToGCLBanNew = new Dictionary<string, SortedDictionary<int, double>>(m_dicTypeToGCLBan);
@@ -641,12 +639,12 @@ namespace XbimXplorer
                         tbLiangAllCountNew.Text = dLiangAll.ToString("f3");
                         tbLoutiAllCountNew.Text = dLoutiAll.ToString("f3");
                         tbZhuangAllCountNew.Text = dZhuangAll.ToString("f3");
-                        tbZhuMBLCountNew.Text = dZhuDing1.ToString("f3");
-                        tbBanMBLCountNew.Text = dBanDing1.ToString("f3");
-                        tbQiangMBLAllCountNew.Text = dQiangDing1.ToString("f3");
-                        tbLiangMBLAllCountNew.Text = dLiangDing1.ToString("f3");
-                        tbLoutiMBLAllCountNew.Text = dLoutiDing1.ToString("f3");
-                        tbZhuangMBLAllCountNew.Text = dZhuangDing1.ToString("f3");
+                        tbZhuMBLCountNew.Text = dZhuMBL.ToString("f3");
+                        tbBanMBLCountNew.Text = dBanMBL.ToString("f3");
+                        tbQiangMBLAllCountNew.Text = dQiangMBL.ToString("f3");
+                        tbLiangMBLAllCountNew.Text = dLiangMBL.ToString("f3");
+                        tbLoutiMBLAllCountNew.Text = dLoutiMBL.ToString("f3");
+                        tbZhuangMBLAllCountNew.Text = dZhuangMBL.ToString("f3");
 
                     }));
             }
@@ -746,11 +744,11 @@ namespace XbimXplorer
                 dynamicType.TypeData = kvp.Key;
                 itemsData.Add(dynamicType);
             }
-            //show total pass
-            dynamic dynamicTotalPass = new ExpandoObject();
-            string sTotalPass = "总工程量";
-            dynamicTotalPass.TypeData = sTotalPass;
-            itemsData.Add(dynamicTotalPass);
+            // total row
+            dynamic dynamicTotal = new ExpandoObject();
+            string sTotal = "总工程量";
+            dynamicTotal.TypeData = sTotal;
+            itemsData.Add(dynamicTotal);
 
 
             dataGrid.Columns.Add(new DataGridTextColumn()
@@ -768,8 +766,8 @@ namespace XbimXplorer
                 {
                     continue;
                 }
-                string sAddCilumnName = "FloorNum" + iFloorNum;
-                double dTotalPass = 0;      //用于计算总的
+                string sAddColumnName = "FloorNum" + iFloorNum;
+                double dTotal = 0;      //用于计算总的
                 foreach (IDictionary<string, object> item in itemsData)
                 {
                     if (item.Count == 0)
@@ -777,31 +775,30 @@ namespace XbimXplorer
                         continue;
                     }
                     // The type label is always the first member added, so it identifies the row.
-                    string sFirstKey = item.First().Key;
                     string sType = item.First().Value.ToString();
                     double value = 0;
                     if (dicTypeToGCL.ContainsKey(sType) && dicTypeToGCL[sType].ContainsKey(iFloorNum))
                     {
                         value = dicTypeToGCL[sType][iFloorNum];
-                        item.Add(sAddCilumnName, value.ToString("f3"));
+                        item.Add(sAddColumnName, value.ToString("f3"));
                     }
                     else
                     {
                         //目前这里只有总工程量已经0.0情况
-                        if (sType == sTotalPass)
+                        if (sType == sTotal)
                         {
-                            item.Add(sAddCilumnName, dTotalPass.ToString("f3"));
+                            item.Add(sAddColumnName, dTotal.ToString("f3"));
                             continue;
                         }
                         value = 0;
-                        item.Add(sAddCilumnName, value.ToString("f3"));
+                        item.Add(sAddColumnName, value.ToString("f3"));
                     }
-                    dTotalPass += value;
+                    dTotal += value;
                 }
                 dataGrid.Columns.Add(new DataGridTextColumn()
                 {
                     Header = "楼层" + iFloorNum,
-                    Binding = new System.Windows.Data.Binding(sAddCilumnName)
+                    Binding = new System.Windows.Data.Binding(sAddColumnName)
                 });
             }
         }
@@ -847,11 +844,11 @@ namespace XbimXplorer
                 dynamicType.TypeData = kvp.Key;
                 itemsData.Add(dynamicType);
             }
-            //show total pass
-            dynamic dynamicTotalPass = new ExpandoObject();
-            string sTotalPass = "总工程量";
-            dynamicTotalPass.TypeData = sTotalPass;
-            itemsData.Add(dynamicTotalPass);
+            // total row
+            dynamic dynamicTotal = new ExpandoObject();
+            string sTotal = "总工程量";
+            dynamicTotal.TypeData = sTotal;
+            itemsData.Add(dynamicTotal);
 
 
             dataGrid.Columns.Add(new DataGridTextColumn()
@@ -868,10 +865,10 @@ namespace XbimXplorer
                 {
                     continue;
                 }
-                string sAddCilumnName = "FloorNum" + iFloorNum;
+                string sAddColumnName = "FloorNum" + iFloorNum;
 
                 //在计算工程量和总工程量时，用new的总工程量减去old的总工程量即可
-                double dTotalPass = 0;      //用于计算总的
+                double dTotal = 0;      //用于计算总的
                 //计算差值
                 foreach (IDictionary<string, object> item in itemsData)
                 {
@@ -879,13 +876,12 @@ namespace XbimXplorer
                     {
                         continue;
                     }
-                    string sFirstKey = item.First().Key;
                     string sType = item.First().Value.ToString();
                     // The total row comes last in the item list, so the running sum is complete
                     // when it is written.
-                    if (sType == sTotalPass)
+                    if (sType == sTotal)
                     {
-                        item.Add(sAddCilumnName, dTotalPass.ToString("f3"));
+                        item.Add(sAddColumnName, dTotal.ToString("f3"));
                         continue;
                     }
                     //计算初原来的
@@ -900,13 +896,13 @@ namespace XbimXplorer
                         newValue = dicTypeToGCLNew[sType][iFloorNum];
                     }
                     double value = newValue - oldValue;
-                    item.Add(sAddCilumnName, value.ToString("f3"));
-                    dTotalPass += value;
+                    item.Add(sAddColumnName, value.ToString("f3"));
+                    dTotal += value;
                 }
                 dataGrid.Columns.Add(new DataGridTextColumn()
                 {
                     Header = "楼层" + iFloorNum,
-                    Binding = new System.Windows.Data.Binding(sAddCilumnName)
+                    Binding = new System.Windows.Data.Binding(sAddColumnName)
                 });
             }
         }
@@ -1056,12 +1052,12 @@ namespace XbimXplorer
             // Row and column indexes are 0-based in NPOI, so GetRow(33).GetCell(7) is cell H34.
             // Missing rows or cells return null and throw.
             double dLong = CellToDouble(sheet.GetRow(33).GetCell(7));
-            double dWdith = CellToDouble(sheet.GetRow(34).GetCell(7));
+            double dWidth = CellToDouble(sheet.GetRow(34).GetCell(7));
             double dHeight = CellToDouble(sheet.GetRow(35).GetCell(7));
             // Formwork is the four sides in m²: 500x500x3000 gives 6.
-            attData.dMBL = (dLong / 1000.0 + dWdith / 1000.0) * 2 * dHeight / 1000.0;
+            attData.dMBL = (dLong / 1000.0 + dWidth / 1000.0) * 2 * dHeight / 1000.0;
             // Dimensions are in mm; dividing each by 1000 gives m³. 500x500x3000 gives 0.75.
-            return dLong / 1000.0 * dWdith / 1000.0 * dHeight / 1000.0;
+            return dLong / 1000.0 * dWidth / 1000.0 * dHeight / 1000.0;
         }
         //梁长*宽*高
         private double CountLiang(string sPath, ref string sType, ref StruAttData attData)
