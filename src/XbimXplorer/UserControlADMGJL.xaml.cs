@@ -804,15 +804,15 @@ namespace XbimXplorer
             }
             double x1 = CellToDouble(sheet.GetRow(26).GetCell(7));//x1
             double y1 = CellToDouble(sheet.GetRow(27).GetCell(7));//y1
-            double wall_height = CellToDouble(sheet.GetRow(28).GetCell(7));
+            double z1 = CellToDouble(sheet.GetRow(28).GetCell(7));
             double x = CellToDouble(sheet.GetRow(30).GetCell(7));//x
             double y = CellToDouble(sheet.GetRow(31).GetCell(7));//y
             double height = CellToDouble(sheet.GetRow(32).GetCell(7));
 
             // Slab volume is the box between the two corner points times the thickness, in m³. Abs
             // makes the result independent of the point order.
-            double wall_thick = Math.Abs((x - x1) / 1000 * (y - y1) / 1000 * height / 1000);
-            return wall_thick;
+            double dVolume = Math.Abs((x - x1) / 1000 * (y - y1) / 1000 * height / 1000);
+            return dVolume;
         }
         double CountQiang(string sPath, ref string sType)
         {
