@@ -1411,13 +1411,13 @@ namespace IE_WPF_WinForms
                 listDicData.Add(new Dictionary<string, string>());
             }
 
-            int nTemp = 0;
+            int iFile = 0;
             foreach (KeyValuePair<string, string> kv in m_dicNameToPath)
             {
                 // File n goes to bucket n % iMaxThread. With 23 files and 10 buckets, buckets 0–2
                 // get three files each and buckets 3–9 get two.
-                listDicData[nTemp % iMaxThread].Add(kv.Key, kv.Value);
-                nTemp++;
+                listDicData[iFile % iMaxThread].Add(kv.Key, kv.Value);
+                iFile++;
             }
             List<string> listName = new List<string>();
             List<EventWaitHandle> listEvent = new List<EventWaitHandle>();
@@ -1563,7 +1563,6 @@ namespace IE_WPF_WinForms
                 return false;
             }
             string sFirstType = arrSplit[0];
-            string sFirstFloor = arrSplit[1];
             CDMCompoment cdmCom = new CDMCompoment();
             
             bool bResult = false;
@@ -1788,14 +1787,13 @@ namespace IE_WPF_WinForms
             // H34 = 12, the base sits at −2000 − 12000 = −14000.
             dHeight *= 1000;
             double dDiameter = CellToDouble(sheet.GetRow(34).GetCell(7)); // H35
-            double dDiameterY = CellToDouble(sheet.GetRow(34).GetCell(7)); // H35
 
             // With centre (5000, 3000) and diameter 800, the footprint spans X 4600–5400 and Y
             // 2600–3400.
             double dMinX = dLocMidPointX - dDiameter / 2;
             double dMaxX = dLocMidPointX + dDiameter / 2;
-            double dMinY = dLocMidPointY - dDiameterY / 2;
-            double dMaxY = dLocMidPointY + dDiameterY / 2;
+            double dMinY = dLocMidPointY - dDiameter / 2;
+            double dMaxY = dLocMidPointY + dDiameter / 2;
 
             cdmCom.m_strNumber = sName;
             CDMPt3D[] arrCDMPt3d = new CDMPt3D[4];
@@ -3991,12 +3989,12 @@ namespace IE_WPF_WinForms
 
                     else
                     {
-                        string srcfileName = Path.Combine(destfolderdir, Path.GetFileName(file));
+                        string destFileName = Path.Combine(destfolderdir, Path.GetFileName(file));
                         if (!Directory.Exists(destfolderdir))
                         {
                             Directory.CreateDirectory(destfolderdir);
                         }
-                        File.Copy(file, srcfileName);
+                        File.Copy(file, destFileName);
                     }
                 }
 

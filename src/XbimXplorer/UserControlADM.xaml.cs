@@ -1489,21 +1489,21 @@ namespace XbimXplorer
             double dA17Value = CellToDouble(sheet.GetRow(57).GetCell(7));
 
             //斜面面积计算
-            double dTempDelteSloope = (dA1Value * 2 + 100) * (dA9Value - dA7Value) * dA10Value; // 减去平台降板的部分
-            double dTempSloope = (dA1Value * 2 + 150) * dA7Value * dA8Value + dTempDelteSloope;
+            double dDeltaSlope = (dA1Value * 2 + 100) * (dA9Value - dA7Value) * dA10Value; // 减去平台降板的部分
+            double dSlope = (dA1Value * 2 + 150) * dA7Value * dA8Value + dDeltaSlope;
             //梯梁面积
-            double dTempTard = Math.Pow((Math.Pow(dA2Value, 2) + Math.Pow(dA3Value, 2)), 0.5) * dA1Value * dA5Value;
+            double dTard = Math.Pow((Math.Pow(dA2Value, 2) + Math.Pow(dA3Value, 2)), 0.5) * dA1Value * dA5Value;
             //单根梯带面积
-            double dTempSingleTard = dA3Value / dA4Value * dA2Value / dA4Value / 2 * dA1Value * dA4Value;//  直角三角形
+            double dSingleTard = dA3Value / dA4Value * dA2Value / dA4Value / 2 * dA1Value * dA4Value;//  直角三角形
             //平台梁面积
-            double dTempLeveBeam = dA12Value * dA13Value * dA3Value + dA16Value * dA17Value * dA3Value;
+            double dLevelBeam = dA12Value * dA13Value * dA3Value + dA16Value * dA17Value * dA3Value;
 
-            double dCountVolume = (dTempSloope + dTempTard + dTempSingleTard + dTempLeveBeam) / 1000 / 1000 / 1000;
+            double dCountVolume = (dSlope + dTard + dSingleTard + dLevelBeam) / 1000 / 1000 / 1000;
 
             //计算支模板面积
-            double dTempDeltaSloopeNew = (dA1Value * 2 + 150) * (dA9Value - dA7Value) + (dA1Value * 2 + 150) * (dA8Value * 2 + dA7Value);
-            double dTempTardNew = Math.Pow((Math.Pow(dA2Value, 2) + Math.Pow(dA3Value, 2)), 0.5) * dA1Value + dA3Value / dA4Value * dA2Value / dA4Value / 2 * dA4Value * 2 + dA3Value / dA4Value * dA1Value * dA4Value;
-            dMBL = (dTempDeltaSloopeNew + dTempTardNew) / 1000 / 1000;
+            double dDeltaSlopeNew = (dA1Value * 2 + 150) * (dA9Value - dA7Value) + (dA1Value * 2 + 150) * (dA8Value * 2 + dA7Value);
+            double dTardNew = Math.Pow((Math.Pow(dA2Value, 2) + Math.Pow(dA3Value, 2)), 0.5) * dA1Value + dA3Value / dA4Value * dA2Value / dA4Value / 2 * dA4Value * 2 + dA3Value / dA4Value * dA1Value * dA4Value;
+            dMBL = (dDeltaSlopeNew + dTardNew) / 1000 / 1000;
 
             return dCountVolume;
         }
@@ -1538,7 +1538,7 @@ namespace XbimXplorer
             }
 
             //桩高
-            double dPileHeigh = CellToDouble(sheet.GetRow(33).GetCell(7));
+            double dPileHeight = CellToDouble(sheet.GetRow(33).GetCell(7));
             //直径
             double dPileDi = CellToDouble(sheet.GetRow(34).GetCell(7));
             dPileDi = MMToM(dPileDi);
@@ -1547,11 +1547,11 @@ namespace XbimXplorer
             dPileBih = MMToM(dPileBih);
 
             //计算体积 dPi = 3.1415926535897932384626
-            double dTotalVolume = dPileHeigh * (Math.Pow(dPileDi, 2) - Math.PI * (Math.Pow(dPileBih / 2, 2)));  //灌注桩桩体面积公式 = 桩高度*( Pow(直径，2) - Pi * (Pow(壁厚/2,2))  )
+            double dTotalVolume = dPileHeight * (Math.Pow(dPileDi, 2) - Math.PI * (Math.Pow(dPileBih / 2, 2)));  //灌注桩桩体面积公式 = 桩高度*( Pow(直径，2) - Pi * (Pow(壁厚/2,2))  )
 
 
             //计算模板面积
-            dMBL = 4 * dPileDi * dPileHeigh;
+            dMBL = 4 * dPileDi * dPileHeight;
 
             return dTotalVolume;
         }
